@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class StringExt{
+
+public static string Truncate(this string value, int maxLength)
+{
+    if (string.IsNullOrEmpty(value)) return value;
+    return value.Length <= maxLength ? value : value.Substring(0, maxLength); 
+}}
