@@ -80,7 +80,7 @@ public class Mother : MonoBehaviour {
 		camShake.StopShaking ();
 	}
 
-	public void DoCinematicFocus(Transform Target, float EaseInDur, float holdDur, float zoom){
+	public void DoCinematicFocus(Transform Target, float EaseInDur, float holdDur, float zoom = 1f){
 		cinematics.Stop ();
 		cinematics.CinematicTargets.Clear ();
 		cinematics.AddCinematicTarget(Target, EaseInDur, holdDur, zoom);

@@ -3,7 +3,7 @@ using UnityEngine; using System.Collections;
 public class GameDataManager : MonoBehaviour
 {
 
-    public GameType gameType;
+    public GameMode gameType;
 
     // Use this for initialization
     void Start()

@@ -13,7 +13,7 @@ public class GoalKick : AIState {
 		int overlappingPlayers = 0;
 
 		foreach(Collider zc in ai.ourGoal.ourPitchZone.ourSensor.collidersInTrigger){
-			if(zc.gameObject.layer == LayerMask.NameToLayer("Players")){
+			if(zc.gameObject.layer == LayerMask.NameToLayer("Player")){
 				overlappingPlayers++;
 			}
 		}

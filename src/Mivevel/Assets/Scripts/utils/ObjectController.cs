@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public enum ObjectState {
-    Running,Idle,ChargingKick,ChargingTackle,Kicking,Tackling,PreTacking,WaitingForTackle,OutOfBounds,ImpotentTackling,Damaged,Confused,Cutscene
+    Running,Idle,ChargingKick,ChargingTackle,Kicking,Tackling,PreTacking,WaitingForTackle,OutOfBounds,ImpotentTackling,Damaged,Confused,Cutscene,Celebrating,Dejected,Kissing,Dashing
 }
 
 public class ObjectController : MonoBehaviour {

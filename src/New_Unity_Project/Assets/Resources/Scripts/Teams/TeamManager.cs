@@ -208,7 +208,7 @@ public class TeamManager : MonoBehaviour
 
         if (!aiActive)
         {
-            AIState.UseRenvevikAI = false;
+            AIState.UseMikeAI = false;
 
             SetMiddlePlayerAsControlled();
         }

@@ -299,7 +299,7 @@ public class ObjectTackleController : MonoBehaviour {
                 if (controller.mother.teamManager.currentControlledPlayer.ourHealth.healthState ==
                     HealthState.Normal &&
                     controller.mother.teamManager.currentControlledPlayer.confusion.confusionState ==
-                    MindBlurState.Handling)
+                    ConfusionState.NotConfused)
                 {
                     return;
                 }

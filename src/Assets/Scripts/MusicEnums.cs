@@ -1,0 +1,3 @@
+public enum MusicState { Stopped, Playing }
+
+public enum MusicType { Menu, InGame }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SkinManager : MonoBehaviour {
+
+	public SkinMode ourSkinMode;
+}

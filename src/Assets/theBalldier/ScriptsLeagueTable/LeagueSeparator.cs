@@ -1,0 +1,7 @@
+using UnityEngine;
+using TMPro;
+
+public class LeagueSeparator : MonoBehaviour {
+
+	public TextMeshProUGUI theText;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ObjectJumpController : MonoBehaviour {
+
+	public bool inJump;
+}

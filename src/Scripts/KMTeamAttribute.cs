@@ -1,0 +1,1 @@
+public enum KMTeamAttribute { TeamSkill, Stamina, BallSkills, TackleSkill, GoldkeeperSkill }

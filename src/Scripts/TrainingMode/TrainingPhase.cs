@@ -1,0 +1,1 @@
+public enum TrainingPhase { Start, GetBall, BigKick, Passing, Tackling, Dashing, AOB }
