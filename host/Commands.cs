@@ -107,7 +107,7 @@ namespace Host {
 					if (c == null) {
 						continue;
 					}
-					string text = (string)t.GetProperty ("text").GetValue (c);
+					string text = (string)GetMember (c, "text");
 					if (!string.IsNullOrEmpty (text)) {
 						output.WriteLine (go.name + ": " + text.Replace ("\r", "").Replace ("\n", " / "));
 					}

@@ -13,7 +13,6 @@ namespace UnityEngine {
 		static List<MonoBehaviour> loadCreated = new List<MonoBehaviour>();
 		static bool loading;
 		internal static int suspend;
-		static int frame;
 
 		public static string RequestedScene { get; set; }
 
@@ -34,7 +33,6 @@ namespace UnityEngine {
 			loadCreated.Clear();
 			loading = false;
 			suspend = 0;
-			frame = 0;
 			Time.Reset();
 			RequestedScene = null;
 			Input.mousePosition = Vector3.zero;
@@ -54,7 +52,6 @@ namespace UnityEngine {
 		}
 
 		public static void Step (float dt) {
-			frame++;
 			Time.Advance(dt);
 			bool startedAny = true;
 			while (startedAny) {
@@ -68,7 +65,7 @@ namespace UnityEngine {
 			}
 			RunAll(mb => mb.update);
 			foreach (Coroutine c in coroutines.ToArray())
-				if (!c.done && frame >= c.readyFrame && Time.timeD + 1e-5 >= c.resumeTime && (c.waitFor == null || c.waitFor.done))
+				if (!c.done && Time.frameCount >= c.readyFrame && Time.timeD + 1e-5 >= c.resumeTime && (c.waitFor == null || c.waitFor.done))
 					Advance(c);
 			coroutines.RemoveAll(c => c.done);
 			RunAll(mb => mb.lateUpdate);
@@ -188,7 +185,7 @@ namespace UnityEngine {
 				return;
 			}
 			object y = c.routine.Current;
-			c.readyFrame = frame + 1;
+			c.readyFrame = Time.frameCount + 1;
 			c.resumeTime = double.MinValue;
 			c.waitFor = y as Coroutine;
 			if (y is WaitForSeconds w) c.resumeTime = Time.timeD + w.seconds;

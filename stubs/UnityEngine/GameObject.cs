@@ -55,6 +55,13 @@ namespace UnityEngine {
 			return default(T);
 		}
 
+		public T[] GetComponents<T> () {
+			var list = new List<T>();
+			foreach (Component c in components)
+				if (c is T t) list.Add(t);
+			return list.ToArray();
+		}
+
 		public T GetComponentInChildren<T> () {
 			if (!activeInHierarchy) return default(T);
 			T found = GetComponent<T>();

@@ -3,6 +3,7 @@ using System;
 
 namespace UnityEngine {
 	public static class Mathf {
+		public const float PI = MathF.PI;
 		public const float Infinity = float.PositiveInfinity;
 		public const float Deg2Rad = MathF.PI / 180f;
 		public const float Rad2Deg = 180f / MathF.PI;
@@ -14,6 +15,8 @@ namespace UnityEngine {
 		public static float Max (float a, float b) { return a > b ? a : b; }
 		public static int Max (int a, int b) { return a > b ? a : b; }
 		public static float Floor (float f) { return MathF.Floor(f); }
+		public static float Sin (float f) { return MathF.Sin(f); }
+		public static float Cos (float f) { return MathF.Cos(f); }
 		public static float Tan (float f) { return MathF.Tan(f); }
 		public static float Atan2 (float y, float x) { return MathF.Atan2(y, x); }
 
