@@ -52,7 +52,6 @@ namespace Host {
 
 		public static void Execute (string line, TextWriter output) {
 			List<string> words = Split (line);
-			string rest = words.Count > 1 ? line.Substring (line.IndexOf (words[0], StringComparison.Ordinal) + words[0].Length).Trim () : "";
 			Player player = ReInput.players.GetPlayer (0);
 			switch (words[0]) {
 			case "wait":
@@ -70,14 +69,10 @@ namespace Host {
 			case "call":
 				Call (words[1], words.Skip (2).ToList (), output);
 				break;
-			case "set": {
-				string value = rest.Substring (words[1].Length).Trim ();
-				if (value.Length > 1 && value.StartsWith ("\"") && value.EndsWith ("\"")) {
-					value = value.Substring (1, value.Length - 2);
-				}
-				Set (words[1], value);
+			case "set":
+				// The value: the remaining words, joined by one space ("quotes" keep spaces as typed).
+				Set (words[1], string.Join (" ", words.Skip (2)));
 				break;
-			}
 			case "get":
 				output.WriteLine (words[1] + " = " + Format (Get (words[1])));
 				break;
@@ -98,7 +93,7 @@ namespace Host {
 		}
 
 		public static void Show (TextWriter output) {
-			foreach (GameObject go in Engine.AllObjects.ToList ()) {
+			foreach (GameObject go in Engine.AllObjects) {
 				if (go == null || !go.activeInHierarchy) {
 					continue;
 				}
@@ -109,7 +104,8 @@ namespace Host {
 					}
 					string text = (string)GetMember (c, "text");
 					if (!string.IsNullOrEmpty (text)) {
-						output.WriteLine (go.name + ": " + text.Replace ("\r", "").Replace ("\n", " / "));
+						Transform parent = go.transform.parent;
+						output.WriteLine ((parent != null ? parent.name + "/" : "") + go.name + ": " + text.Replace ("\r", "").Replace ("\n", " / "));
 					}
 				}
 			}
@@ -127,7 +123,7 @@ namespace Host {
 			}
 			if (timer != null) {
 				float seconds = (float)typeof (TheTimer).GetField ("seconds", Members).GetValue (timer);
-				output.WriteLine ("timer: " + timer.minutes.ToString ("00", Inv) + ":" + Mathf.Floor (seconds).ToString ("00", Inv));
+				output.WriteLine ("timer: " + timer.minutes.ToString ("00", Inv) + ":" + seconds.ToString ("00", Inv));
 			}
 		}
 

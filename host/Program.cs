@@ -49,6 +49,8 @@ namespace Host {
 			Engine.BeginLoad ();
 			SceneBuilder.Build ();
 			Engine.EndLoad ();
+			// The loaded scene's first frame: Start and a first Update have run before anything is typed.
+			Engine.Step (Commands.FrameTime);
 		}
 
 		// What the title screen saves before it loads the game scene.
@@ -77,7 +79,7 @@ namespace Host {
 		public static int Main (string[] args) {
 			try {
 				Game.Start (args);
-			} catch (ArgumentException e) {
+			} catch (Exception e) when (e is ArgumentException || e is FormatException) {
 				Console.Error.WriteLine (e.Message);
 				Console.Error.WriteLine ("usage: Kickmen.Host [--mode QuickPlay|Tutorial|LeaguePlay|DailyChallenge] [--save-dir DIR] [--seed N] < commands");
 				return 2;

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Com.LuisPedroFonseca.ProCamera2D;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,7 +13,7 @@ namespace Host {
 		public const int IgnoreRaycastLayer = 2, BallLayer = 8, PlayerLayer = 9, OutOfPlayLayer = 12, WallLayer = 13;
 
 		// Sizes: a round pitch 160 across with a wall ring just outside it, goals 75 from the centre on z.
-		public const float PitchDiameter = 160f, WallRadius = 86f, GoalDistance = 75f, GoalMouth = 23f, BallRadius = 1f;
+		public const float PitchDiameter = 160f, WallRadius = 84f, GoalDistance = 75f, GoalMouth = 23f, BallRadius = 0.45f;
 
 		static GameObject prefabs;
 		static List<Component> added = new List<Component> ();
@@ -51,15 +50,8 @@ namespace Host {
 			tm.minSkinTone = tm.skinTones[0];
 			tm.maxSkinTone = tm.skinTones[3];
 
-			Menus (mother, pitch);
+			Menus (mother);
 			FillPlainParts ();
-			if (Environment.GetEnvironmentVariable ("KM_DUMP") != null) {
-				foreach (Component c in added) {
-					for (Type t = c.GetType (); t != typeof (MonoBehaviour) && t != null; t = t.BaseType)
-						foreach (FieldInfo f in t.GetFields (BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-							if ((object)f.GetValue (c) == null || (f.GetValue (c) is UnityEngine.Object o && o == null)) Console.Error.WriteLine ("NULL " + c.gameObject.name + "." + c.GetType ().Name + "." + f.Name + " : " + f.FieldType.Name);
-				}
-			}
 		}
 
 		// ---- Mother and the managers she names ----
@@ -102,7 +94,6 @@ namespace Host {
 
 		static void Camera (Mother m) {
 			GameObject cam = New ("Main Camera");
-			cam.AddPart<UnityEngine.Camera> ();
 			m.proCam = cam.AddPart<ProCamera2D> ();
 			m.proCam.AddCameraTarget (m.ball.transform);
 			m.cinematics = cam.AddPart<ProCamera2DCinematics> ();
@@ -128,10 +119,10 @@ namespace Host {
 			p.PlayersSpawn = New ("PlayersSpawn", root.transform, new Vector3 (130f, 0f, 0f)).transform;
 			p.SentOffPlayersPos = New ("SentOffPlayersPos", root.transform, new Vector3 (-75f, 0f, -10f)).transform;
 
-			// The wall ring, of axis-aligned boxes overlapping one another.
+			// The wall ring: axis-aligned boxes overlapping one another, their inner faces 78 to 90 from the centre.
 			p.pitchWalls = new List<Collider> ();
-			const int segments = 48;
-			const float box = 14f;
+			const int segments = 24;
+			const float box = 28f;
 			for (int i = 0; i < segments; i++) {
 				double a = i * Math.PI * 2 / segments;
 				float r = WallRadius + box / 2f;
@@ -188,9 +179,6 @@ namespace Host {
 			g.Height = 10f;
 			g.ourPitchZone = zone;
 			g.PenaltyCinematicFocus = New ("PenaltyCinematicFocus", go.transform, new Vector3 (0f, 0f, -side * 15f)).transform;
-			g.GoalieRestPos = New ("GoalieRestPos", go.transform, new Vector3 (0f, 0f, -side * 6f)).transform;
-			g.LeftPost = New ("LeftPost", go.transform, new Vector3 (-GoalMouth / 2f, 0f, 0f)).transform;
-			g.RightPost = New ("RightPost", go.transform, new Vector3 (GoalMouth / 2f, 0f, 0f)).transform;
 			GameObject posts = New ("GoalPosts", parent.transform);
 			New ("PenaltySpot", posts.transform, new Vector3 (0f, 0f, -side * 12f));
 			return g;
@@ -212,7 +200,6 @@ namespace Host {
 			b.mother = mother;
 			b.thePitch = pitch;
 			b.ourBody = New ("Body", go.transform).transform;
-			b.KickedFrom = Vector3.zero;
 			return b;
 		}
 
@@ -241,18 +228,18 @@ namespace Host {
 			GameObject go = Prefab ("Player");
 			go.layer = PlayerLayer;
 			Rigidbody rb = go.AddPart<Rigidbody> ();
-			rb.useGravity = false;
 			rb.mass = 5f;
-			// The body stands clear of the ball at the player's feet (y = 0), as Unity's layer matrix would keep them apart.
+			// A slim body standing on the floor: the owned ball, one unit from its owner's feet at the nearest, clears it.
 			CapsuleCollider body = go.AddPart<CapsuleCollider> ();
-			body.radius = 1.2f;
-			body.height = 4.4f;
-			body.center = new Vector3 (0f, 3.2f, 0f);
+			body.radius = 0.6f;
+			body.height = 4f;
+			body.center = new Vector3 (0f, 2f, 0f);
 
 			ObjectController oc = go.AddPart<ObjectController> ();
 			oc.ourTransform = go.transform;
 			oc.ourRigidbody = rb;
 			oc.ourCollider = body;
+			oc.UnderInputControl = false;
 			oc.ourHealth = go.AddPart<Health> ();
 			oc.ourHealth.controller = oc;
 			oc.jumpController = go.AddPart<ObjectJumpController> ();
@@ -305,7 +292,7 @@ namespace Host {
 
 		// ---- The menus and screens ----
 
-		static void Menus (Mother m, PitchManager pitch) {
+		static void Menus (Mother m) {
 			GameObject canvas = New ("Canvas");
 			canvas.AddPart<Canvas> ();
 			Transform ui = canvas.transform;
@@ -319,6 +306,7 @@ namespace Host {
 			leagues.timerSpeed = 15f;
 			leagues.PlayerTeamColour = new Color (0.85f, 0.1f, 0.1f);
 			leagues.hoverTPbgcol = new Color (0.1f, 0.1f, 0.1f, 0.9f);
+			leagues.theContent = New ("Content", leagues.transform).AddPart<RectTransform> ();
 			leagues.TeamProfileDataHolder = New ("TeamProfileDataHolder", leagues.transform).transform;
 			TeamGenerator gen = Add<TeamGenerator> ("TeamGenerator", leagues.transform);
 			gen.theLeagues = leagues;
@@ -397,12 +385,8 @@ namespace Host {
 			train.tackleBar = m.teamManager.tackleBar;
 			train.playerPrefab = m.teamManager.playerPrefab;
 			train.textMessage = Add<TextMessage> ("TextMessage", ui);
-			train.parentCanvas = ui;
 			train.StandardPopupColour = new Color (0.1f, 0.1f, 0.15f, 0.95f);
 			train.bigRingColour = new Color (1f, 0.6f, 0.1f);
-			train.jerseyCol1 = Color.red;
-			train.skinCol1 = m.teamManager.skinTones[0];
-			train.hairCol1 = m.teamManager.hairColours[0];
 			train.factoidList = new List<EMOpenCloseMotion> ();
 			for (int i = 0; i < 10; i++) {
 				train.factoidList.Add (Add<EMOpenCloseMotion> ("Factoid" + i, train.transform));
@@ -415,7 +399,6 @@ namespace Host {
 			// Match screens.
 			KickOffUI ko = Add<KickOffUI> ("KickOffUI", ui);
 			ko.mother = m;
-			ko.KOcolour = Color.white;
 			ko.countdownColour = new Color (1f, 0.85f, 0.2f);
 			m.gameStateMgr.kickOffUI = ko;
 

@@ -225,11 +225,11 @@ public class Ball : MonoBehaviour
 	
 			for (int i = 0; i < mother.teamManager.playersPerTeam; i++)
 			{
-				if (mother.teamManager.teams[0].players[i].isClosestToBall)
+				if (i < mother.teamManager.teams[0].players.Count && mother.teamManager.teams[0].players[i].isClosestToBall)
 				{
 					teamOneFirst = mother.teamManager.teams[0].players[i];
 				}
-				if (mother.teamManager.teams[1].players[i].isClosestToBall)
+				if (i < mother.teamManager.teams[1].players.Count && mother.teamManager.teams[1].players[i].isClosestToBall)
 				{
 					teamTwoFirst = mother.teamManager.teams[1].players[i];
 				}
