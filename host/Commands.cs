@@ -128,13 +128,14 @@ namespace Host {
 		}
 
 		public static void Call (string target, List<string> args, TextWriter output) {
-			int dot = target.IndexOf ('.');
+			// Type.Method, or Type.field[.field].Method for a part the component holds (one of several cyclers).
+			int dot = target.LastIndexOf ('.');
 			if (dot < 0) {
-				throw new ArgumentException ("call Type.Method [args]");
+				throw new ArgumentException ("call Type[.field].Method [args]");
 			}
-			Type type = FindType (target.Substring (0, dot));
+			object c = Get (target.Substring (0, dot));
+			Type type = c.GetType ();
 			string name = target.Substring (dot + 1);
-			Component c = FindComponent (type);
 			foreach (MethodInfo m in type.GetMethods (BindingFlags.Instance | BindingFlags.Public).Where (m => m.Name == name)) {
 				ParameterInfo[] ps = m.GetParameters ();
 				if (args.Count > ps.Length || ps.Skip (args.Count).Any (p => !p.IsOptional)) {

@@ -39,6 +39,8 @@ namespace Host {
 			LayerMask.SetLayerName (9, "Player");
 			LayerMask.SetLayerName (SceneBuilder.OutOfPlayLayer, "OutOfPlay");
 			LayerMask.SetLayerName (SceneBuilder.WallLayer, "Wall");
+			// The collision matrix: the ball passes through players' bodies (they take it with their ball finders).
+			Physics.IgnoreLayerCollision (SceneBuilder.BallLayer, SceneBuilder.PlayerLayer);
 
 			Directory.CreateDirectory (SaveDir);
 			Application.persistentDataPath = Path.GetFullPath (SaveDir);

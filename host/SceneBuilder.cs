@@ -51,7 +51,14 @@ namespace Host {
 			tm.maxSkinTone = tm.skinTones[3];
 
 			Menus (mother);
+			// The tutorial's pitch has no goals: its drills end in no goal procedure.
+			mother.trainingManager.objectsToRemove = new List<GameObject> { south.transform.parent.gameObject, north.transform.parent.gameObject };
 			FillPlainParts ();
+			// Panels that start hidden: the pause menu's return button and quit question, the penalty and red card panels.
+			mother.pauseManager.returnButton.alpha = 0f;
+			mother.pauseManager.quitSure.alpha = 0f;
+			mother.gameStateMgr.PenaltyCanvasGroup.alpha = 0f;
+			mother.gameStateMgr.RedCardCanvasGroup.alpha = 0f;
 		}
 
 		// ---- Mother and the managers she names ----
@@ -157,7 +164,8 @@ namespace Host {
 			PitchZone z = go.AddPart<PitchZone> ();
 			z.mother = mother;
 			z.ourSensor = go.AddPart<Sensor> ();
-			z.OurPenaltySpot = New ("PenaltySpot", go.transform, new Vector3 (0f, 0f, -side * 2f)).transform;
+			// The spot 25 from the goal: the defenders line up 12 out (GameStateManager.Position_lineUpInFrontOfGoal).
+			z.OurPenaltySpot = New ("PenaltySpot", go.transform, new Vector3 (0f, 0f, -side * 10f)).transform;
 			z.GoalValueFromHere = 1;
 			return z;
 		}
@@ -229,11 +237,13 @@ namespace Host {
 			go.layer = PlayerLayer;
 			Rigidbody rb = go.AddPart<Rigidbody> ();
 			rb.mass = 5f;
-			// A slim body standing on the floor: the owned ball, one unit from its owner's feet at the nearest, clears it.
+			// A slim body standing on the floor, its pivot half a unit up: the owned ball, carried at the pivot's height, is
+			// clear of the floor (a kick is in the air until it lands), and a player over a ball lying on the floor is within
+			// the half unit of it that a throw-in waits for.
 			CapsuleCollider body = go.AddPart<CapsuleCollider> ();
-			body.radius = 0.6f;
+			body.radius = 0.5f;
 			body.height = 4f;
-			body.center = new Vector3 (0f, 2f, 0f);
+			body.center = new Vector3 (0f, 1.5f, 0f);
 
 			ObjectController oc = go.AddPart<ObjectController> ();
 			oc.ourTransform = go.transform;
@@ -274,7 +284,7 @@ namespace Host {
 			fc.isTrigger = true;
 			fc.radius = 2.5f;
 			fc.height = 6f;
-			fc.center = new Vector3 (0f, 1f, 0f);
+			fc.center = Vector3.zero;
 			BallFinder bf = finder.AddPart<BallFinder> ();
 			bf.controller = oc;
 			bf.ourCollider = fc;
@@ -285,7 +295,7 @@ namespace Host {
 			SphereCollider sc = sensor.AddPart<SphereCollider> ();
 			sc.isTrigger = true;
 			sc.radius = 3f;
-			sc.center = new Vector3 (0f, 1f, 0f);
+			sc.center = Vector3.zero;
 			oc.tackleController.sensor = sensor.AddPart<Sensor> ();
 			return oc;
 		}

@@ -97,8 +97,9 @@ namespace UnityEngine {
 	}
 
 	public static class Resources {
+		// The scripts load only music: a blank clip named after its path.
 		public static Object Load (string path) {
-			return new Object { name = path };
+			return new AudioClip { name = path };
 		}
 	}
 

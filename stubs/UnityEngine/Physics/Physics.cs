@@ -13,6 +13,16 @@ namespace UnityEngine {
 	public static partial class Physics {
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		// The project's layer collision matrix: pairs of layers whose colliders pass through one another.
+		static readonly bool[,] ignoredLayers = new bool[32, 32];
+
+		public static void IgnoreLayerCollision (int layer1, int layer2, bool ignore = true) {
+			ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore;
+		}
+
+		internal static bool Ignores (Collider a, Collider b) {
+			return ignoredLayers[a.gameObject.layer, b.gameObject.layer];
+		}
 
 		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) {
 			return SphereCast(origin, 0, direction, out hitInfo, maxDistance, layerMask);

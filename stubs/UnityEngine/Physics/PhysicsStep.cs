@@ -50,10 +50,14 @@ namespace UnityEngine {
 			// Small steps, so that a fast ball cannot pass through a wall.
 			int steps = Math.Clamp((int)Math.Ceiling(fastest / LongestMove), 1, MostSubsteps);
 			List<Collider> solid = colliders.FindAll(c => c.Live && !c.isTrigger);
+			// No script runs during the substeps: each collider's rigidbody is looked up once, and each shape
+			// worked out once and then again only where bodies moved (Reshape).
+			Rigidbody[] solidBodies = solid.ConvertAll(c => c.attachedRigidbody).ToArray();
+			Shape[] shapes = solid.ConvertAll(c => c.Shape()).ToArray();
 			var now = new Dictionary<(Collider, Collider), ContactPoint>();
 			for (int i = 0; i < steps; i++) {
 				foreach (Rigidbody b in moving) b.transform.position += b.velocity * (dt / steps);
-				Part(solid, now);
+				Part(solid, solidBodies, shapes, now);
 			}
 			var before = touching;
 			touching = now;
@@ -66,22 +70,26 @@ namespace UnityEngine {
 		}
 
 		// Pushes overlapping solid shapes apart (by inverse mass) and takes away their closing speed.
-		static void Part (List<Collider> solid, Dictionary<(Collider, Collider), ContactPoint> now) {
+		static void Part (List<Collider> solid, Rigidbody[] bodies, Shape[] shapes, Dictionary<(Collider, Collider), ContactPoint> now) {
+			Reshape(solid, bodies, shapes);
 			for (int i = 0; i < solid.Count; i++) {
+				Rigidbody ra = bodies[i];
+				bool movesA = ra != null && !ra.isKinematic;
 				for (int j = i + 1; j < solid.Count; j++) {
-					Collider a = solid[i], b = solid[j];
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == rb) continue;
-					bool movesA = ra != null && !ra.isKinematic, movesB = rb != null && !rb.isKinematic;
+					Rigidbody rb = bodies[j];
+					bool movesB = rb != null && !rb.isKinematic;
 					if (!movesA && !movesB) continue;
+					if (ra == rb || Ignores(solid[i], solid[j])) continue;
+					Collider a = solid[i], b = solid[j];
 					Vector3 normal, point;
 					float depth;
-					if (!Touch(a.Shape(), b.Shape(), out normal, out depth, out point)) continue;
+					if (!Touch(shapes[i], shapes[j], out normal, out depth, out point)) continue;
 					if (!now.ContainsKey((a, b))) now[(a, b)] = new ContactPoint { point = point, normal = normal };
 					float wa = movesA ? 1 / ra.mass : 0, wb = movesB ? 1 / rb.mass : 0;
 					if (depth > 0) {
 						if (movesA) ra.transform.position += normal * (depth * wa / (wa + wb));
 						if (movesB) rb.transform.position -= normal * (depth * wb / (wa + wb));
+						Reshape(solid, bodies, shapes);
 					}
 					Vector3 va = movesA ? ra.velocity : Vector3.zero, vb = movesB ? rb.velocity : Vector3.zero;
 					float closing = Vector3.Dot(va - vb, normal);
@@ -92,6 +100,13 @@ namespace UnityEngine {
 					if (movesB) rb.velocity -= normal * (impulse * wb);
 				}
 			}
+		}
+
+		// Works out again the shapes that can have moved: those on a rigidbody (a collider without one has
+		// none above it either, so nothing here moves it).
+		static void Reshape (List<Collider> solid, Rigidbody[] bodies, Shape[] shapes) {
+			for (int k = 0; k < solid.Count; k++)
+				if (bodies[k] != null) shapes[k] = solid[k].Shape();
 		}
 
 		// Whether two shapes touch; normal points from b to a, depth is how far they overlap.
@@ -127,12 +142,13 @@ namespace UnityEngine {
 		static void Triggers () {
 			List<Collider> live = colliders.FindAll(c => c.Live);
 			var shapes = live.ConvertAll(c => c.Shape());
+			var bodies = live.ConvertAll(c => c.attachedRigidbody);
 			var now = new List<(Collider, Collider)>();
 			for (int i = 0; i < live.Count; i++) {
 				for (int j = i + 1; j < live.Count; j++) {
 					Collider a = live[i], b = live[j];
 					if (!a.isTrigger && !b.isTrigger) continue;
-					if (a.attachedRigidbody == b.attachedRigidbody) continue;
+					if (bodies[i] == bodies[j] || Ignores(a, b)) continue;
 					Vector3 nearA, nearB;
 					if (Shape.Gap(shapes[i], shapes[j], out nearA, out nearB) <= shapes[i].radius + shapes[j].radius) now.Add((a, b));
 				}
