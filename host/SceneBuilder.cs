@@ -150,6 +150,8 @@ namespace Host {
 			p.DeathBallLineColoursRed = new List<Color> { new Color (1f, 0.25f, 0.2f) };
 			p.DeathBallLineColoursYellow = new List<Color> { new Color (1f, 0.9f, 0.2f) };
 			p.CoverColour = new Color (0.1f, 0.3f, 0.1f);
+			// The markings PitchManager recolours.
+			p.LineSprites = new List<tk2dBaseSprite> { New ("HalfwayLine", root.transform).AddPart<tk2dSprite> (), New ("CentreCircle", root.transform).AddPart<tk2dSprite> () };
 			return p;
 		}
 
