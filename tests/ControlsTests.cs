@@ -251,6 +251,14 @@ namespace Kickmen.Tests {
 			play.Run ("wait 0.1");
 			Assert.Equal (defender, Me);
 			Assert.True (defender.UnderInputControl && !striker.UnderInputControl);
+			// Once the lock-in is over, a team-mate only a little nearer does not take it: our man keeps the pad.
+			play.Run ("wait 0.7");
+			Place (defender, 40, -20);
+			Place (striker, 40, -35);
+			LooseBall (40, -28);
+			play.Run ("wait 0.1");
+			Assert.Equal (defender, Me);
+			Assert.True (defender.UnderInputControl);
 			// Never to the goalkeeper, however near.
 			Vector3 g = goalie.ourTransform.position;
 			LooseBall (g.x, g.z + 1);

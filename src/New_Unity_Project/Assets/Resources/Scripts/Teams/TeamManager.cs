@@ -472,7 +472,7 @@ public class TeamManager : MonoBehaviour
                 currentControlledPlayer = closest;
                 StartCoroutine("RemoveLockedInPlayer");
             }
-            
+            else currentControlledPlayer.UnderInputControl = true;
  
             prevClosest = closest;
         }
