@@ -5,21 +5,11 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Kickmen.Tests.Play;
 
 namespace Kickmen.Tests {
 
 	public class AITests {
-
-		static string V (Vector3 v) {
-			return string.Format (CultureInfo.InvariantCulture, "{0},{1},{2}", v.x, v.y, v.z);
-		}
-
-		static Play KickedOff (string before = "") {
-			Play play = new Play ("QuickPlay");
-			play.Run (before + "call QuickPlayMenu.GoQuickPlay\nwait 12");
-			Assert.Equal (GameState.Gameplay, play.Get ("GameStateManager.currentGameState"));
-			return play;
-		}
 
 		// What the game logged (Debug.Log and the sounds played) while the script ran.
 		static string Logged (Play play, string script) {

@@ -13,8 +13,7 @@ namespace Kickmen.Tests {
 		Ball ball;
 
 		void KickOff () {
-			play = new Play ("QuickPlay");
-			play.Run ("call QuickPlayMenu.GoQuickPlay\nwait 12");
+			play = Play.KickedOff ();
 			tm = play.Find<TeamManager> ();
 			gsm = play.Find<GameStateManager> ();
 			ball = play.Find<Ball> ();
@@ -58,21 +57,13 @@ namespace Kickmen.Tests {
 			play.Run ("release Tackle\nwait 0.02\naxis Vertical 0");
 		}
 
-		// Frame by frame.
-		void WaitUntil (Func<bool> done, float maxSeconds) {
-			for (float t = 0; !done (); t += 1f / 60) {
-				Assert.True (t < maxSeconds, "timed out");
-				play.Run ("wait 0.0167");
-			}
-		}
-
 		// A slide into a man without the ball, far from it (behind our man, who stays the nearest to it).
 		void FoulNoBaller (ObjectController victim) {
 			LooseBall (30, -40);
 			Place (victim, 30, -30);
 			Place (Me, 30, -33.5f);
 			Slide (0.5f);
-			WaitUntil (() => gsm.currentGameState == GameState.Penalty, 2);
+			play.WaitUntil (() => gsm.currentGameState == GameState.Penalty, 2, 1f / 60);
 		}
 
 		[Fact]
@@ -134,7 +125,7 @@ namespace Kickmen.Tests {
 			Assert.Equal (mate, ball.lastPassedTo);
 			Vector3 v = ball.ourRigidbody.velocity, to = mate.ourTransform.position - ball.ourTransform.position;
 			Assert.True (Vector3.Angle (new Vector3 (v.x, 0, v.z), new Vector3 (to.x, 0, to.z)) < 5f);
-			WaitUntil (() => ball.ourOwner == mate, 2);
+			play.WaitUntil (() => ball.ourOwner == mate, 2, 1f / 60);
 			play.Run ("wait 0.1");
 			Assert.Equal (mate, Me);
 		}
@@ -193,7 +184,7 @@ namespace Kickmen.Tests {
 			GiveBall (enemy);
 			Place (me, 0, -6);
 			Slide (0.6f);
-			WaitUntil (() => grab.isOpen, 1);
+			play.WaitUntil (() => grab.isOpen, 1, 1f / 60);
 			Assert.NotEqual (enemy, ball.ourOwner);
 			Assert.Equal (0.01f, Time.timeScale);
 			play.Run ("press Tackle\nwait 0.02\nrelease Tackle\nwait 0.02");
@@ -207,7 +198,7 @@ namespace Kickmen.Tests {
 			GiveBall (enemy);
 			Place (me = Me, 30, -6);
 			Slide (0.6f);
-			WaitUntil (() => grab.isInZone, 2);
+			play.WaitUntil (() => grab.isInZone, 2, 1f / 60);
 			play.Run ("press Tackle\nwait 0.02\nrelease Tackle");
 			Assert.False (grab.isOpen);
 			Assert.Equal (me, ball.ourOwner);
@@ -277,11 +268,11 @@ namespace Kickmen.Tests {
 			Assert.Contains ("caption: PENALTY", screen);
 			Assert.Equal (victim, play.Get ("GameStateManager.penaltyKicker"));
 			// The fouled man runs up, gets the ball and shoots; play goes on.
-			WaitUntil (() => victim.ballManager.hadBallTimer > 0f, 30);
+			play.WaitUntil (() => victim.ballManager.hadBallTimer > 0f, 30, 1f / 60);
 			Assert.Equal (GameState.Gameplay, gsm.currentGameState);
 			Assert.Null (ball.ourOwner);
 			// Once play settles (it may have been a goal), the next foul is the second strike.
-			WaitUntil (() => gsm.currentGameState == GameState.Gameplay && ball.ourRigidbody.velocity.magnitude < 5f, 30);
+			play.WaitUntil (() => gsm.currentGameState == GameState.Gameplay && ball.ourRigidbody.velocity.magnitude < 5f, 30, 1f / 60);
 			FoulNoBaller (tm.teams[1].players[0]);
 			Assert.Contains ("STRIKE II", play.Run ("wait 0.1\nshow"));
 			Assert.Equal (2, tm.teams[0].Penalties);
@@ -310,19 +301,19 @@ namespace Kickmen.Tests {
 			LooseBall (k.x, k.z - 9.5f);
 			Place (offender, k.x, k.z - 3.5f);
 			Slide (0.5f);
-			WaitUntil (() => gsm.currentGameState == GameState.Penalty, 2);
+			play.WaitUntil (() => gsm.currentGameState == GameState.Penalty, 2, 1f / 60);
 			string screen = play.Run ("wait 0.1\nshow");
 			Assert.Contains ("PenaltyOffenceText: Rule 14(f): 'GOLDKEEPERS are precious'", screen);
 			Assert.Contains ("PenaltyStrikesText: P1U, STRIKE III", screen);
 			Assert.Equal (tm.teams[1].players[0], play.Get ("GameStateManager.penaltyKicker"));
-			WaitUntil (() => gsm.RedCardCanvasGroup.alpha == 1f, 10);
+			play.WaitUntil (() => gsm.RedCardCanvasGroup.alpha == 1f, 10, 1f / 60);
 			screen = play.Run ("wait 0.1\nshow");
 			Assert.Contains ("RedCardInfoText: ONE OF YOUR STRIKERS HAS BEEN / ORDERED OUT OF THE ARENA", screen);
 			Assert.Contains ("players: 2 - 3", screen);
 			Assert.Contains (offender, tm.RedCardedPlayers);
 			Assert.Equal (defender, Assert.Single (tm.teams[0].strikers));
 			Assert.Equal (PlayerType.Striker, defender.ourPlayerType);
-			WaitUntil (() => gsm.RedCardCanvasGroup.alpha == 0f, 20);
+			play.WaitUntil (() => gsm.RedCardCanvasGroup.alpha == 0f, 20, 1f / 60);
 			Assert.Equal (0, tm.teams[0].penaltyStrikes);
 		}
 
@@ -335,10 +326,10 @@ namespace Kickmen.Tests {
 			Place (me, 30, -30);
 			Place (enemy, 30, -34);
 			enemy.tackleController.DoChargedTackleAtVector (new Vector2 (0, 1), 30);
-			WaitUntil (() => gsm.currentGameState == GameState.Penalty, 2);
+			play.WaitUntil (() => gsm.currentGameState == GameState.Penalty, 2, 1f / 60);
 			Assert.Equal (me, play.Get ("GameStateManager.penaltyKicker"));
 			// From the box: the ball goes on the spot, and our man waits for the stick.
-			WaitUntil (() => gsm.currentGameState == GameState.Penalty_waitingForInput, 30);
+			play.WaitUntil (() => gsm.currentGameState == GameState.Penalty_waitingForInput, 30, 1f / 60);
 			Vector3 d = ball.ourTransform.position - box.OurPenaltySpot.position;
 			Assert.True (d.x * d.x + d.z * d.z < 0.25f);
 			play.Run ("wait 0.5");
@@ -346,7 +337,7 @@ namespace Kickmen.Tests {
 			play.Run ("axis Vertical 1\nwait 0.1");
 			Assert.Equal (GameState.Gameplay, gsm.currentGameState);
 			// On the ball the kick is forced: Kick shoots at full strength, straight.
-			WaitUntil (() => ball.ourOwner == me, 5);
+			play.WaitUntil (() => ball.ourOwner == me, 5, 1f / 60);
 			play.Run ("wait 0.1\npress Kick\nwait 0.05\nrelease Kick\nwait 0.05\naxis Vertical 0");
 			Vector3 v = ball.ourRigidbody.velocity;
 			Assert.True (ball.ourOwner == null && v.z > 46f && v.z < 48.5f && Mathf.Abs (v.x) < 1f);
@@ -358,7 +349,7 @@ namespace Kickmen.Tests {
 			ObjectController striker = Me;
 			string screen = play.Run ("call GameStateManager.DoRedCard PLAYER_0_Striker_0\nwait 0.5\nshow");
 			Assert.Contains ("caption: RED CARD", screen);
-			WaitUntil (() => gsm.currentGameState == GameState.Gameplay, 20);
+			play.WaitUntil (() => gsm.currentGameState == GameState.Gameplay, 20, 1f / 60);
 			Assert.Contains ("players: 2 - 3", play.Run ("wait 0.1\nshow"));
 			Vector3 off = play.Find<PitchManager> ().SentOffPlayersPos.position;
 			Assert.True (Vector3.Distance (striker.ourTransform.position, off) < 3f);
@@ -367,7 +358,7 @@ namespace Kickmen.Tests {
 			Assert.True (last == Me && last.UnderInputControl);
 			// Only the goalkeeper left: the match is called off.
 			play.Run ("call GameStateManager.DoRedCard " + last.name);
-			WaitUntil (() => gsm.currentGameState == GameState.AllPlayersRedCarded, 20);
+			play.WaitUntil (() => gsm.currentGameState == GameState.AllPlayersRedCarded, 20, 1f / 60);
 			Assert.Contains ("players: 1 - 3", play.Run ("wait 2\nshow"));
 			Assert.True (gsm.MatchCancelledOpenClose.isOpen && gsm.currentGameState == GameState.AllPlayersRedCarded);
 		}
@@ -382,7 +373,7 @@ namespace Kickmen.Tests {
 			Assert.Contains ("state: Throwin", screen);
 			// Their first man runs to the ball and plays it.
 			ObjectController thrower = tm.teams[1].players[0];
-			WaitUntil (() => thrower.ballManager.hadBallTimer > 0f && ball.ourOwner == null && ball.ourRigidbody.velocity.magnitude > 10f, 10);
+			play.WaitUntil (() => thrower.ballManager.hadBallTimer > 0f && ball.ourOwner == null && ball.ourRigidbody.velocity.magnitude > 10f, 10, 1f / 60);
 			Assert.Equal (GameState.Gameplay, gsm.currentGameState);
 		}
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Kickmen.Tests.Play;
 
 namespace Kickmen.Tests {
 
@@ -43,10 +44,6 @@ namespace Kickmen.Tests {
 
 		static List<string> LeagueNames (string screen) {
 			return screen.Split ('\n').Where (l => l.StartsWith ("LeagueSeparator(Clone)/theText")).Select (l => l.Substring (l.IndexOf ("> ") + 2).Trim ()).ToList ();
-		}
-
-		static float F (Play play, string path) {
-			return Convert.ToSingle (play.Get (path), CultureInfo.InvariantCulture);
 		}
 
 		static string S (Play play, string path) {

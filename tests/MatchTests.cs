@@ -4,37 +4,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using Xunit;
+using static Kickmen.Tests.Play;
 
 namespace Kickmen.Tests {
 
 	public class MatchTests {
 
-		static Play KickedOff () {
-			Play play = new Play ("QuickPlay");
-			play.Run ("call QuickPlayMenu.GoQuickPlay\nwait 12");
-			return play;
-		}
-
-		static float F (Play play, string path) {
-			return Convert.ToSingle (play.Get (path), CultureInfo.InvariantCulture);
-		}
-
-		static string V (Vector3 v) {
-			return string.Format (CultureInfo.InvariantCulture, "{0},{1},{2}", v.x, v.y, v.z);
-		}
-
-		static void WaitUntil (Play play, Func<bool> done, float maxSeconds) {
-			for (float t = 0; !done (); t += 0.25f) {
-				Assert.True (t < maxSeconds, "timed out");
-				play.Run ("wait 0.25");
-			}
-		}
-
 		// The kick-off count's texts in the order seen, until the game is back in Gameplay.
 		static List<string> KickOffCount (Play play) {
 			List<string> seen = new List<string> ();
 			string last = (string)play.Get ("KickOffUI.theText.text");
-			WaitUntil (play, () => {
+			play.WaitUntil (() => {
 				string text = (string)play.Get ("KickOffUI.theText.text");
 				if (text != last) {
 					seen.Add (text);
@@ -96,7 +76,7 @@ namespace Kickmen.Tests {
 			Assert.DoesNotContain ("timer: 00:00", play.Run ("wait 0.5\nshow"));
 
 			play.Run ("set TheTimer.speedMultiplier 300");
-			WaitUntil (play, () => State (play) == "HalfTime", 10);
+			play.WaitUntil (() => State (play) == "HalfTime", 10);
 			string screen = play.Run ("show");
 			Assert.Contains ("CameraStateManager/caption: HALFTIME", screen);
 			Assert.Contains ("half: SecondHalf", screen);
@@ -107,7 +87,7 @@ namespace Kickmen.Tests {
 			Assert.Equal (0, play.Get ("TeamManager.teams.0.ourGoal.ourTeam"));
 			Assert.Equal (new List<string> { "-3-", "-2-", "-1-", "KICK OFF!" }, KickOffCount (play));
 
-			WaitUntil (play, () => play.Get ("GameStateManager.halfState").Equals (HalfState.EndHalf), 10);
+			play.WaitUntil (() => play.Get ("GameStateManager.halfState").Equals (HalfState.EndHalf), 10);
 			screen = play.Run ("show");
 			Assert.Contains ("HalfTimeText: HOME TIME!", screen);
 			Assert.Contains ("timer: 60:", screen);
@@ -132,7 +112,7 @@ namespace Kickmen.Tests {
 			Assert.Contains ("UIManager/goalText: GOAL! +2 POINTS", screen);
 			Assert.Contains ("state: GoalScored", screen);
 
-			WaitUntil (play, () => play.Get ("TeamManager.theRef.objectState").Equals (ObjectState.Kissing), 10);
+			play.WaitUntil (() => play.Get ("TeamManager.theRef.objectState").Equals (ObjectState.Kissing), 10);
 			Vector3 referee = (Vector3)play.Get ("TeamManager.theRef.ourTransform.position");
 			Vector3 scorer = (Vector3)play.Get ("TeamManager.lastGoalScorer.ourTransform.position");
 			Assert.Equal ("PLAYER_0_Striker_0", play.Get ("TeamManager.lastGoalScorer.name"));
@@ -185,12 +165,12 @@ namespace Kickmen.Tests {
 			Assert.Equal (true, play.Get ("ExtraTimeManager.DoExtraTime")); // this seed's match gets extra time
 
 			play.Run ("set TheTimer.speedMultiplier 300");
-			WaitUntil (play, () => F (play, "TheTimer.minutes") >= at - 3, 30);
+			play.WaitUntil (() => F (play, "TheTimer.minutes") >= at - 3, 30);
 			play.Run ("set TheTimer.speedMultiplier 60");
-			WaitUntil (play, () => F (play, "TheTimer.minutes") >= at - 1, 5);
+			play.WaitUntil (() => F (play, "TheTimer.minutes") >= at - 1, 5);
 			Assert.True (F (play, "TheTimer.minutes") < at);
 			Assert.Empty ((IList)play.Get ("ExtraTimeManager.ouricons"));
-			WaitUntil (play, () => ((IList)play.Get ("ExtraTimeManager.ouricons")).Count == count, 5);
+			play.WaitUntil (() => ((IList)play.Get ("ExtraTimeManager.ouricons")).Count == count, 5);
 			Assert.True (F (play, "TheTimer.minutes") >= at);
 
 			// An AI player on an icon takes nothing; the controlled player takes 4 to 7 minutes off.
@@ -199,7 +179,7 @@ namespace Kickmen.Tests {
 			play.Run ("set ExtraTimeManager.ouricons.0.transform.position " + V ((Vector3)play.Get ("TeamManager.teams.1.players.0.ourTransform.position")) + "\nwait 0.1");
 			Assert.Equal (count, ((IList)play.Get ("ExtraTimeManager.ouricons")).Count);
 			Assert.Equal (timer, F (play, "TheTimer.timer"));
-			WaitUntil (play, () => play.Get ("Ball.ourOwner") == null, 10);
+			play.WaitUntil (() => play.Get ("Ball.ourOwner") == null, 10);
 			play.Run ("set Ball.IsCollectible true\ncall Ball.SetToPosition " + V ((Vector3)play.Get ("TeamManager.teams.0.players.0.ourTransform.position") + new Vector3 (0, 0.5f, 1)) + " false\nwait 0.1");
 			Assert.Equal (true, play.Get ("Ball.ourOwner.UnderInputControl"));
 			play.Run ("set ExtraTimeManager.ouricons.1.transform.position " + V ((Vector3)play.Get ("Ball.ourOwner.ourTransform.position")) + "\nwait 0.02");
