@@ -94,7 +94,7 @@ namespace Host {
 
 		public static void Show (TextWriter output) {
 			foreach (GameObject go in Engine.AllObjects) {
-				if (go == null || !go.activeInHierarchy) {
+				if (go == null || !go.activeInHierarchy || FadedOut (go.transform)) {
 					continue;
 				}
 				foreach (Type t in TextTypes) {
@@ -125,6 +125,17 @@ namespace Host {
 				float seconds = (float)typeof (TheTimer).GetField ("seconds", Members).GetValue (timer);
 				output.WriteLine ("timer: " + timer.minutes.ToString ("00", Inv) + ":" + seconds.ToString ("00", Inv));
 			}
+		}
+
+		// Under a CanvasGroup at alpha 0, a text is not on the screen.
+		static bool FadedOut (Transform t) {
+			for (; t != null; t = t.parent) {
+				CanvasGroup group = t.GetComponent<CanvasGroup> ();
+				if (group != null && group.alpha == 0f) {
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public static void Call (string target, List<string> args, TextWriter output) {

@@ -12,18 +12,21 @@ namespace Host {
 		public static string SaveDir = "save";
 		public static string Mode = "QuickPlay";
 		public static int Seed = 1;
+		public static SkinMode Skin = SkinMode.Normal;
 
 		// Parses the arguments, prepares the save folder and builds the scene; the frame loop is Commands.Run.
 		public static void Start (string[] args) {
 			SaveDir = "save";
 			Mode = "QuickPlay";
 			Seed = 1;
+			Skin = SkinMode.Normal;
 			for (int i = 0; i < args.Length; i++) {
 				string value = i + 1 < args.Length ? args[i + 1] : null;
 				switch (args[i]) {
 				case "--save-dir": SaveDir = value; i++; break;
 				case "--mode": Mode = value; i++; break;
 				case "--seed": Seed = int.Parse (value); i++; break;
+				case "--skin": Skin = ParseSkin (value); i++; break;
 				default: throw new ArgumentException ("unknown argument: " + args[i]);
 				}
 			}
@@ -55,6 +58,13 @@ namespace Host {
 			Engine.Step (Commands.FrameTime);
 		}
 
+		static SkinMode ParseSkin (string value) {
+			if (value != "Normal" && value != "DeathBall") {
+				throw new ArgumentException ("--skin must be Normal|DeathBall");
+			}
+			return (SkinMode)Enum.Parse (typeof (SkinMode), value);
+		}
+
 		// What the title screen saves before it loads the game scene.
 		static void WriteTitleScreenSave () {
 			ES2.Save<string> (Mode, "SaveData.txt?tag=NextGameMode");
@@ -83,7 +93,7 @@ namespace Host {
 				Game.Start (args);
 			} catch (Exception e) when (e is ArgumentException || e is FormatException) {
 				Console.Error.WriteLine (e.Message);
-				Console.Error.WriteLine ("usage: Kickmen.Host [--mode QuickPlay|Tutorial|LeaguePlay|DailyChallenge] [--save-dir DIR] [--seed N] < commands");
+				Console.Error.WriteLine ("usage: Kickmen.Host [--mode QuickPlay|Tutorial|LeaguePlay|DailyChallenge] [--save-dir DIR] [--seed N] [--skin Normal|DeathBall] < commands");
 				return 2;
 			}
 			return Commands.Run (Console.In, Console.Out);

@@ -88,6 +88,7 @@ namespace Host {
 			m.pauseManager.mother = m;
 			m.skillsManager = Add<SkillsManager> ("SkillsManager", t);
 			m.skinMgr = Add<SkinManager> ("SkinManager", t);
+			m.skinMgr.ourSkinMode = Game.Skin;
 			m.bulletTimeManager = Add<BulletTimeManager> ("BulletTimeManager", t);
 			m.playerHighlight = Add<PlayerHighlight> ("PlayerHighlight", t);
 			m.passingDataUI = Add<PassingData> ("PassingData", t);
@@ -97,6 +98,15 @@ namespace Host {
 			gsm.mother = m;
 			gsm.teamManager = m.teamManager;
 			gsm.theTimer = m.theTimer;
+			// Panels over their texts: the time helper, the penalty and the red card.
+			m.theTimer.TimeHelperGroup = Add<CanvasGroup> ("TimeHelper", m.theTimer.transform);
+			m.theTimer.TimeHelperHT = Add<TMPro.TextMeshProUGUI> ("TimeHelperHT", m.theTimer.TimeHelperGroup.transform);
+			m.theTimer.TimeHelperText = Add<TMPro.TextMeshProUGUI> ("TimeHelperText", m.theTimer.TimeHelperGroup.transform);
+			gsm.PenaltyCanvasGroup = Add<CanvasGroup> ("PenaltyPanel", gsm.transform);
+			gsm.PenaltyOffenceText = Add<TMPro.TextMeshProUGUI> ("PenaltyOffenceText", gsm.PenaltyCanvasGroup.transform);
+			gsm.PenaltyStrikesText = Add<TMPro.TextMeshProUGUI> ("PenaltyStrikesText", gsm.PenaltyCanvasGroup.transform);
+			gsm.RedCardCanvasGroup = Add<CanvasGroup> ("RedCardPanel", gsm.transform);
+			gsm.RedCardInfoText = Add<TMPro.TextMeshProUGUI> ("RedCardInfoText", gsm.RedCardCanvasGroup.transform);
 		}
 
 		static void Camera (Mother m) {
@@ -317,6 +327,13 @@ namespace Host {
 			leagues.teamsPerLeague = 5;
 			leagues.timerSpeed = 15f;
 			leagues.PlayerTeamColour = new Color (0.85f, 0.1f, 0.1f);
+			// A screen's own canvas group is on the screen, over its texts; the next match's intro lies outside the table.
+			leagues.theCanvasGroup = leagues.gameObject.AddPart<CanvasGroup> ();
+			GameObject intro = New ("NextMatchIntro", ui);
+			leagues.nextMatchGroup = intro.AddPart<CanvasGroup> ();
+			leagues.nextMatchGroup.alpha = 0f;
+			leagues.nextMatchTopTeam = New ("nextMatchTopTeam", intro.transform).AddPart<TMPro.TextMeshProUGUI> ();
+			leagues.nextMatchBottomTeam = New ("nextMatchBottomTeam", intro.transform).AddPart<TMPro.TextMeshProUGUI> ();
 			leagues.hoverTPbgcol = new Color (0.1f, 0.1f, 0.1f, 0.9f);
 			leagues.theContent = New ("Content", leagues.transform).AddPart<RectTransform> ();
 			leagues.TeamProfileDataHolder = New ("TeamProfileDataHolder", leagues.transform).transform;
@@ -352,6 +369,7 @@ namespace Host {
 			display.mother = m;
 			display.drillDownInfo = drill;
 			display.Holder = New ("Holder", display.transform).transform;
+			display.ourCanvasGroup = display.gameObject.AddPart<CanvasGroup> ();
 			display.sliderPrefab = Prefab ("AttributeSlider").AddPart<AttributeSlider> ();
 			display.sliderPrefab.mother = m;
 			leagues.TeamProfileDisplayPrefab = display;
@@ -366,6 +384,7 @@ namespace Host {
 			// Quick play: its sliders (with the range each stands for) and option cyclers.
 			QuickPlayMenu qp = Add<QuickPlayMenu> ("QuickPlayMenu", ui);
 			m.qpMenu = qp;
+			qp.theCanvasGroup = qp.gameObject.AddPart<CanvasGroup> ();
 			qp.mother = m;
 			qp.teamGenerator = gen;
 			qp.team0 = Add<TeamProfile> ("QuickPlayTeam0", qp.transform);
@@ -399,6 +418,8 @@ namespace Host {
 			train.textMessage = Add<TextMessage> ("TextMessage", ui);
 			train.StandardPopupColour = new Color (0.1f, 0.1f, 0.15f, 0.95f);
 			train.bigRingColour = new Color (1f, 0.6f, 0.1f);
+			// The big ring the drills use: the pitch's centre circle.
+			train.pitchLines = new List<tk2dBaseSprite> { m.pitchManager.LineSprites[1] };
 			train.factoidList = new List<EMOpenCloseMotion> ();
 			for (int i = 0; i < 10; i++) {
 				train.factoidList.Add (Add<EMOpenCloseMotion> ("Factoid" + i, train.transform));
@@ -411,6 +432,7 @@ namespace Host {
 			// Match screens.
 			KickOffUI ko = Add<KickOffUI> ("KickOffUI", ui);
 			ko.mother = m;
+			ko.koCanvas = ko.gameObject.AddPart<CanvasGroup> ();
 			ko.countdownColour = new Color (1f, 0.85f, 0.2f);
 			m.gameStateMgr.kickOffUI = ko;
 
@@ -443,6 +465,9 @@ namespace Host {
 			music.inGameTrackNames = new List<string> { "Kickmen Match 1", "Kickmen Match 2", "Kickmen Match 3" };
 			music.inGameDBTrackNames = new List<string> { "Deathball Match 1", "Deathball Match 2" };
 			m.gameStateMgr.musicManager = music;
+			// The title screen's choice of look, left behind with the music that outlives it.
+			music.ourTitle = Add<Title> ("Title", null);
+			music.ourTitle.ourSkinMode = Game.Skin;
 		}
 
 		static Slider MakeSlider (string name, Transform parent, float min, float max, float value) {

@@ -174,8 +174,8 @@ namespace Kickmen.Tests {
 			Assert.Equal (MusicType.InGame, play.Get ("MusicManager.musicType"));
 			Assert.InRange ((float)play.Get ("MusicManager.ourAudio.volume"), 0.42f, 0.99f);
 
-			play = new Play ("QuickPlay");
-			play.Run ("set MusicManager.ourSkinMode DeathBall\ncall QuickPlayMenu.GoQuickPlay\nwait 0.1");
+			play = new Play ("QuickPlay", skin: "DeathBall");
+			play.Run ("call QuickPlayMenu.GoQuickPlay\nwait 0.1");
 			Assert.StartsWith ("Music/DBtracks/Deathball Match ", Name (play.Get ("MusicManager.preloadedAudio.clip")));
 		}
 
@@ -219,9 +219,9 @@ namespace Kickmen.Tests {
 		// DeathBall's kick-off counts in numerals to ENGAGE with its own whistles.
 		[Fact]
 		public void DeathBallKickOffHasItsOwnCountAndWhistles () {
-			Play play = new Play ("QuickPlay");
+			Play play = new Play ("QuickPlay", skin: "DeathBall");
 			var texts = new List<string> ();
-			string log = Logged (play, "set SkinManager.ourSkinMode DeathBall\ncall QuickPlayMenu.GoQuickPlay\nwait 1");
+			string log = Logged (play, "call QuickPlayMenu.GoQuickPlay\nwait 1");
 			for (int i = 0; i < 60 && !GameState.Gameplay.Equals (play.Get ("GameStateManager.currentGameState")); i++) {
 				log += Logged (play, "wait 0.25");
 				string text = (string)play.Get ("KickOffUI.theText.text");

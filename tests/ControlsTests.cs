@@ -12,8 +12,8 @@ namespace Kickmen.Tests {
 		GameStateManager gsm;
 		Ball ball;
 
-		void KickOff () {
-			play = Play.KickedOff ();
+		void KickOff (string before = "") {
+			play = Play.KickedOff (before);
 			tm = play.Find<TeamManager> ();
 			gsm = play.Find<GameStateManager> ();
 			ball = play.Find<Ball> ();
@@ -64,6 +64,23 @@ namespace Kickmen.Tests {
 			Place (Me, 30, -33.5f);
 			Slide (0.5f);
 			play.WaitUntil (() => gsm.currentGameState == GameState.Penalty, 2, 1f / 60);
+		}
+
+		// Our man slides from 6 behind into a man on the ball.
+		void SlideIntoTheBaller (ObjectController enemy, float x) {
+			Place (enemy, x, 0);
+			GiveBall (enemy);
+			Place (Me, x, -6);
+			Slide (0.6f);
+		}
+
+		// Our man slides into their keeper (Rule 14(f)) with two strikes against us already.
+		void ThirdStrikeOnTheirKeeper () {
+			tm.teams[0].penaltyStrikes = 2;
+			Vector3 k = tm.teams[1].ourGoalie.ourTransform.position;
+			LooseBall (k.x, k.z - 9.5f);
+			Place (Me, k.x, k.z - 3.5f);
+			Slide (0.5f);
 		}
 
 		[Fact]
@@ -180,10 +197,7 @@ namespace Kickmen.Tests {
 			ObjectController me = Me, enemy = tm.teams[1].players[1];
 			TackleGrabIdentifier grab = play.Find<TackleGrabIdentifier> ();
 			// Pressed too early: the ball is knocked loose, the slide goes on.
-			Place (enemy, 0, 0);
-			GiveBall (enemy);
-			Place (me, 0, -6);
-			Slide (0.6f);
+			SlideIntoTheBaller (enemy, 0);
 			play.WaitUntil (() => grab.isOpen, 1, 1f / 60);
 			Assert.NotEqual (enemy, ball.ourOwner);
 			Assert.Equal (0.01f, Time.timeScale);
@@ -193,11 +207,8 @@ namespace Kickmen.Tests {
 			Assert.Equal (1f, Time.timeScale);
 			// In the zone: out of the slide with the ball.
 			play.Run ("wait 2");
-			enemy = tm.teams[1].players[0];
-			Place (enemy, 30, 0);
-			GiveBall (enemy);
-			Place (me = Me, 30, -6);
-			Slide (0.6f);
+			SlideIntoTheBaller (tm.teams[1].players[0], 30);
+			me = Me;
 			play.WaitUntil (() => grab.isInZone, 2, 1f / 60);
 			play.Run ("press Tackle\nwait 0.02\nrelease Tackle");
 			Assert.False (grab.isOpen);
@@ -296,11 +307,7 @@ namespace Kickmen.Tests {
 		public void SlidingIntoTheirKeeperOnTheThirdStrikeSendsTheOffenderOffAndADefenderUp () {
 			KickOff ();
 			ObjectController offender = Me, defender = tm.teams[0].defenders[0];
-			tm.teams[0].penaltyStrikes = 2;
-			Vector3 k = tm.teams[1].ourGoalie.ourTransform.position;
-			LooseBall (k.x, k.z - 9.5f);
-			Place (offender, k.x, k.z - 3.5f);
-			Slide (0.5f);
+			ThirdStrikeOnTheirKeeper ();
 			play.WaitUntil (() => gsm.currentGameState == GameState.Penalty, 2, 1f / 60);
 			string screen = play.Run ("wait 0.1\nshow");
 			Assert.Contains ("PenaltyOffenceText: Rule 14(f): 'GOLDKEEPERS are precious'", screen);
@@ -315,6 +322,16 @@ namespace Kickmen.Tests {
 			Assert.Equal (PlayerType.Striker, defender.ourPlayerType);
 			play.WaitUntil (() => gsm.RedCardCanvasGroup.alpha == 0f, 20, 1f / 60);
 			Assert.Equal (0, tm.teams[0].penaltyStrikes);
+		}
+
+		// Two a side: the third strike sends off our only outfielder, and the match is called off.
+		[Fact]
+		public void TheThirdStrikeOnTheLastOutfielderCancelsTheMatch () {
+			KickOff ("set QuickPlayMenu.TeamSize.value 2\nwait 0.5\n");
+			ThirdStrikeOnTheirKeeper ();
+			play.WaitUntil (() => gsm.currentGameState == GameState.AllPlayersRedCarded, 30, 1f / 60);
+			Assert.Contains ("players: 1 - 2", play.Run ("wait 2\nshow"));
+			Assert.True (gsm.MatchCancelledOpenClose.isOpen);
 		}
 
 		[Fact]
@@ -375,6 +392,18 @@ namespace Kickmen.Tests {
 			ObjectController thrower = tm.teams[1].players[0];
 			play.WaitUntil (() => thrower.ballManager.hadBallTimer > 0f && ball.ourOwner == null && ball.ourRigidbody.velocity.magnitude > 10f, 10, 1f / 60);
 			Assert.Equal (GameState.Gameplay, gsm.currentGameState);
+		}
+
+		// Paused while the tackle-grab ring is up, which runs out meanwhile: resumed, time runs as with no pause.
+		[Fact]
+		public void ResumingAfterBulletTimeEndedInThePauseRunsAtFullSpeed () {
+			KickOff ();
+			TackleGrabIdentifier grab = play.Find<TackleGrabIdentifier> ();
+			SlideIntoTheBaller (tm.teams[1].players[1], 0);
+			play.WaitUntil (() => grab.isOpen, 1, 1f / 60);
+			play.Run ("press Pause\nwait 0.05\nrelease Pause\nwait 2\npress Pause\nwait 0.05\nrelease Pause\nwait 0.1");
+			Assert.False (play.Find<PauseManager> ().GetIsPaused ());
+			Assert.Equal (1f, Time.timeScale);
 		}
 
 		[Fact]

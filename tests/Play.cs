@@ -14,10 +14,10 @@ namespace Kickmen.Tests {
 		public readonly string SaveDir;
 		public readonly string Mode;
 
-		public Play (string mode, string saveDir = null, int seed = 1) {
+		public Play (string mode, string saveDir = null, int seed = 1, string skin = "Normal") {
 			Mode = mode;
 			SaveDir = saveDir ?? NewSaveDir ();
-			Game.Start (new[] { "--mode", mode, "--save-dir", SaveDir, "--seed", seed.ToString () });
+			Game.Start (new[] { "--mode", mode, "--save-dir", SaveDir, "--seed", seed.ToString (), "--skin", skin });
 		}
 
 		public static string NewSaveDir () {

@@ -8,7 +8,9 @@ namespace Kickmen.Tests {
 		public void QuickPlayKicksOffWithThreePlayersASide () {
 			Play play = new Play ("QuickPlay");
 			string screen = play.Run ("call QuickPlayMenu.GoQuickPlay\nwait 12\nshow");
-			Assert.Contains ("KICK OFF!", screen);
+			// The menu and the kick-off count are faded out: off the screen.
+			Assert.DoesNotContain ("QuickPlayMenu/", screen);
+			Assert.DoesNotContain ("KICK OFF!", screen);
 			Assert.Contains ("state: Gameplay", screen);
 			Assert.Contains ("players: 3 - 3", screen);
 			Assert.DoesNotContain ("timer: 00:00", screen);

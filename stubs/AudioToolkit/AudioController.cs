@@ -1,15 +1,17 @@
-// Stand-in for the audio toolkit's AudioController: each played sound's name goes to stderr as "sound: NAME".
+// Stand-in for the audio toolkit's AudioController: each played sound goes to stderr as "sound: NAME VOLUME",
+// its volume the global volume times the call's own.
 using System;
+using System.Globalization;
 
 public static class AudioController {
 	static float globalVolume = 1f;
 
 	public static void Play (string audioID) {
-		Console.Error.WriteLine("sound: " + audioID);
+		Play(audioID, 1f);
 	}
 
 	public static void Play (string audioID, float volume) {
-		Play(audioID);
+		Console.Error.WriteLine("sound: " + audioID + " " + (globalVolume * volume).ToString(CultureInfo.InvariantCulture));
 	}
 
 	public static void Stop (string audioID) { }

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // Slows the game (Time.timeScale) for one reason at a time; a beat is a short near-freeze on top of it.
-// While something else holds the game at timeScale 0 (pause, tutorial text) it only keeps note.
+// While something else holds the game at timeScale 0 (pause, tutorial text) it only keeps note,
+// and applies its scale once time runs again.
 public class BulletTimeManager : MonoBehaviour {
 
 	public float beatScale = 0.02f;
@@ -9,6 +10,7 @@ public class BulletTimeManager : MonoBehaviour {
 	string reason;
 	float scale = 1f;
 	float beatLeft;
+	bool heldBack;
 
 	public void StartBulletTime (float s, string why) {
 		reason = why;
@@ -34,6 +36,9 @@ public class BulletTimeManager : MonoBehaviour {
 	}
 
 	void Update () {
+		if (heldBack && Time.timeScale != 0f) {
+			Apply ();
+		}
 		if (beatLeft > 0f) {
 			beatLeft -= Time.unscaledDeltaTime;
 			if (beatLeft <= 0f) {
@@ -43,7 +48,8 @@ public class BulletTimeManager : MonoBehaviour {
 	}
 
 	void Apply () {
-		if (Time.timeScale == 0f) {
+		heldBack = Time.timeScale == 0f;
+		if (heldBack) {
 			return;
 		}
 		Time.timeScale = beatLeft > 0f ? Mathf.Min (beatScale, scale) : scale;

@@ -573,6 +573,10 @@ public class GameStateManager : MonoBehaviour {
             RedCardCanvasGroup.alpha = 0;
             mother.teamManager.teams[mostRecentPenaltyOffender.ourTeam].penaltyStrikes = 0;
             redCard = false;
+            if (!teamManager.AreThereAnyPlayersLeft(mostRecentPenaltyOffender.ourTeam)) {
+                SetGameState(GameState.AllPlayersRedCarded);
+                yield break;
+            }
         }
         mother.DoCinematicFocus(mother.ball.ourTransform, 5f, 5f);
 
