@@ -54,11 +54,13 @@ namespace Host {
 			// The tutorial's pitch has no goals: its drills end in no goal procedure.
 			mother.trainingManager.objectsToRemove = new List<GameObject> { south.transform.parent.gameObject, north.transform.parent.gameObject };
 			FillPlainParts ();
-			// Panels that start hidden: the pause menu's return button and quit question, the penalty and red card panels.
+			// Panels that start hidden: the pause menu's return button and quit question, the penalty and red card panels,
+			// the next match's intro.
 			mother.pauseManager.returnButton.alpha = 0f;
 			mother.pauseManager.quitSure.alpha = 0f;
 			mother.gameStateMgr.PenaltyCanvasGroup.alpha = 0f;
 			mother.gameStateMgr.RedCardCanvasGroup.alpha = 0f;
+			mother.theLeagues.nextMatchGroup.alpha = 0f;
 		}
 
 		// ---- Mother and the managers she names ----
@@ -331,7 +333,6 @@ namespace Host {
 			leagues.theCanvasGroup = leagues.gameObject.AddPart<CanvasGroup> ();
 			GameObject intro = New ("NextMatchIntro", ui);
 			leagues.nextMatchGroup = intro.AddPart<CanvasGroup> ();
-			leagues.nextMatchGroup.alpha = 0f;
 			leagues.nextMatchTopTeam = New ("nextMatchTopTeam", intro.transform).AddPart<TMPro.TextMeshProUGUI> ();
 			leagues.nextMatchBottomTeam = New ("nextMatchBottomTeam", intro.transform).AddPart<TMPro.TextMeshProUGUI> ();
 			leagues.hoverTPbgcol = new Color (0.1f, 0.1f, 0.1f, 0.9f);
