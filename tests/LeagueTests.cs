@@ -104,6 +104,28 @@ namespace Kickmen.Tests {
 		}
 
 		[Fact]
+		public void LoadingTheSavedTeamsRenamesAndZeroesThePlayerTeam () {
+			Play first = Table ();
+			first.Run ("set TeamGenerator.allTeamProfiles.24.Speed 0.5\ncall TeamGenerator.SaveTeams");
+			ES2.Save<string> ("Kickers Athletic", "SaveData.txt?tag=PlayerTeamName");
+
+			Play second = Table (first.SaveDir);
+			Assert.Equal ("25. KICKERS ATHLETIC P0 | W0 D0 L0", Rows (second.Run ("show"))[24]);
+			TeamProfile ours = SavedTeams ().Single (t => t.isPlayerTeam);
+			Assert.Equal ("Kickers Athletic", ours.TeamName);
+			Assert.Equal (0f, ours.Speed);
+		}
+
+		[Fact]
+		public void TopOfTheTablePlaysTheTeamBelow () {
+			Play play = Moved (0, 1);
+			string below = S (play, "TeamGenerator.allTeamProfiles.1.TeamName");
+			Assert.Equal ("NEXT FIXTURE:\nPLAYERTEAM UNITED vs. " + below.ToUpper (), S (play, "TheLeagues.nextMatchText.text"));
+			play.Run ("call TheLeagues.PlayNextMatch");
+			Assert.Equal (below, S (play, "TeamManager.teams.1.ourTeamProfile.TeamName"));
+		}
+
+		[Fact]
 		public void NextFixtureProfilesHoverAndDrillDown () {
 			Play play = Table ();
 			string enemy = S (play, "TeamGenerator.allTeamProfiles.23.TeamName");
@@ -203,8 +225,8 @@ namespace Kickmen.Tests {
 		}
 
 		// A quick-started match ended at once with that score; returns the play at the final scorecard.
-		static Play Result (int ours, int theirs) {
-			Play play = Table ();
+		static Play Result (int ours, int theirs, Play play = null) {
+			play = play ?? Table ();
 			play.Run ("set GameStateManager.QuickStart true\ncall TheLeagues.PlayNextMatch\nwait 0.1\n"
 				+ "set TeamManager.teams.0.score " + ours + "\nset TeamManager.teams.1.score " + theirs + "\ncall TheTimer.EndMatch\nwait 4.1");
 			return play;
@@ -224,6 +246,14 @@ namespace Kickmen.Tests {
 			Assert.Equal (new[] { 1, 1 }, new[] { saved[24].Lost, saved[23].Won });
 			Assert.Equal (3, ES2.Load<int> ("TeamProfiles.txt?tag=LifetimeGoalsAgainst"));
 			Assert.Contains ("scene requested: Scene_01", loss.Run ("call FinalScorecard.EndThisMatch"));
+		}
+
+		[Fact]
+		public void AWinMidTableLeavesTheBeatenTeamOutOfTheOtherFixtures () {
+			Result (1, 0, Moved (10, 10));
+			List<TeamProfile> saved = SavedTeams ();
+			Assert.Equal (24, saved.Count (t => t.Won + t.Drawn + t.Lost == 1));
+			Assert.Equal (new[] { 1, 0 }, new[] { saved[9].Lost, saved[9].Won });
 		}
 
 		[Fact]

@@ -9,11 +9,9 @@ public class DemotedWindow : MonoBehaviour {
 
     public void Open(bool on) {
         group.alpha = on == true ? 1 : 0;
-        if(on == false) {
-            button.SetActive(false);
-            group.blocksRaycasts = false;
-            group.interactable = false;
-        }
+        button.SetActive(on);
+        group.blocksRaycasts = on;
+        group.interactable = on;
     }
 
     public void Update() {

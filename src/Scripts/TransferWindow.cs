@@ -13,11 +13,9 @@ public class TransferWindow : MonoBehaviour {
 
     public void Open(bool on) {
         group.alpha = on == true ? 1 : 0;
-        if (on == false) {
-            button.SetActive(false);
-            group.blocksRaycasts = false;
-            group.interactable = false;
-        }
+        button.SetActive(on);
+        group.blocksRaycasts = on;
+        group.interactable = on;
     }
 
     public void Update() {
@@ -50,6 +48,7 @@ public class TransferWindow : MonoBehaviour {
                 break;
             case 0:
                 leagueTitle.text = "PREMIERE LEAGUE";
+                leagueInfo.text = string.Empty;
                 break;
             default:
                 break;

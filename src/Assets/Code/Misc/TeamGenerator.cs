@@ -110,7 +110,7 @@ public class TeamGenerator : MonoBehaviour
         t.TacklePossessionEvade = val;
         t.Speed = val;
         t.KickStrength = val;
-        t.GoalieSpeedMultiplier = val;
+        t.GoalShotDistance = val;
         t.Aftertouch = val;
 	}
 
@@ -229,9 +229,6 @@ public class TeamGenerator : MonoBehaviour
             }
         }
         
-        // generate bad team --- THE FINAL TEAM
-        playerTeamProfile = GenerateTeamStats(playerTeamProfile.currentPosInLeague, allTeamProfiles.Count, false);
-
         // set name
         playerTeamProfile.TeamName = PlayerTeamName;
         playerTeamProfile.TinyTeamName = GenerateTinyName(PlayerTeamName);

@@ -325,7 +325,8 @@ public class TheLeagues : MonoBehaviour {
 
         if (playerTeamInfo != null)
         {
-            nextEnemyTeamInfo = allTeamBanners[playerTeamInfo.ourTeamProfile.currentPosInLeague - 1];
+            //THE TEAM ABOVE, OR THE TEAM BELOW WHEN ON TOP
+            nextEnemyTeamInfo = allTeamBanners[(playerTeamInfo.ourTeamProfile.currentPosInLeague > 0) ? playerTeamInfo.ourTeamProfile.currentPosInLeague - 1 : Mathf.Min(1, allTeamBanners.Count - 1)];
 
             mother.teamManager.teams[0].ourTeamProfile = playerTeamInfo.ourTeamProfile;
             mother.teamManager.teams[1].ourTeamProfile = nextEnemyTeamInfo.ourTeamProfile;
@@ -428,12 +429,12 @@ public class TheLeagues : MonoBehaviour {
 
         foreach (TeamInfo t in allTeamBanners)
         {
-            if ((t == playerTeamInfo) || (t == nextEnemyTeamInfo)) { continue; }
+            if ((t == playerTeamInfo) || (t.ourTeamProfile == mother.teamManager.teams[1].ourTeamProfile)) { continue; }
 
             TeamPlaylist.Add(t);
         }
 
-        for (int i = 0; i < TeamPlaylist.ToArray().Length - 2; i += 2)
+        for (int i = 0; i < TeamPlaylist.ToArray().Length - 1; i += 2)
         {
             DoAMatch(TeamPlaylist[i], TeamPlaylist[i+1]);
         }
