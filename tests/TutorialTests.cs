@@ -71,7 +71,7 @@ namespace Kickmen.Tests {
 				Assert.Equal ("Tackling", play.Get ("TrainingManager.phase").ToString ());
 				Tackle ();
 			}
-			// "quite enough of that" is followed at once, in the same frame's next update, by the dashing text.
+			Close ("quite enough of that");
 			Close ("DASHING:");
 			Dash ("DashLeft");
 			Close ("That's a DASH");

@@ -426,7 +426,7 @@ public class TrainingManager : MonoBehaviour
 
       factListText.text += "\n" + InputManager.I.GetFriendlyInputString("Kick") + " - Tap to Pass";
 
-      prevBallOwner = thePlayer;
+      prevBallOwner = currentBallOwner = thePlayer;
       while (passesReceived < 7)
       {
           if (thePlayer.ballManager.ourBall != null)
@@ -543,6 +543,8 @@ public class TrainingManager : MonoBehaviour
       DoText("<u>TACKLING</u>\nOkay that's quite enough of that. While it's important for a KICKMAN to show off as much as possible so everyone knows how AMAZING he is, there are limits you know.\nTackling is an advanced technique for TOP KICKMEN only.");
 
       enemyMan.gameObject.SetActive(false);
+
+      yield return new WaitForSeconds(0.5f * quickness);
 
       phase = TrainingPhase.Dashing;
   }

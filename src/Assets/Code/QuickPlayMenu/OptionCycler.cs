@@ -20,12 +20,15 @@ public class OptionCycler : MonoBehaviour
     {
         if (Randomise)
         {
-            currentItem = UnityEngine.Random.Range(0, itemsToCycle.Count-1);
+            currentItem = UnityEngine.Random.Range(0, itemsToCycle.Count);
         }
 
 
         initialIconSize = itemsToCycle[0].transform.localScale;
-        initialCoverSize = cover.transform.localScale;
+        if (cover != null)
+        {
+            initialCoverSize = cover.transform.localScale;
+        }
     }
 	
 
@@ -67,9 +70,12 @@ public class OptionCycler : MonoBehaviour
             currentItem = 0;
         }
 
-        cover.alpha = 1f;
-        float coverMod = 0.6f;
-        cover.transform.localScale = new Vector3(selectedScale * coverMod, selectedScale * coverMod, selectedScale * coverMod);
+        if (cover != null)
+        {
+            cover.alpha = 1f;
+            float coverMod = 0.6f;
+            cover.transform.localScale = new Vector3(selectedScale * coverMod, selectedScale * coverMod, selectedScale * coverMod);
+        }
         itemsToCycle[currentItem].transform.localScale = new Vector3(selectedScale, selectedScale, selectedScale);
     }
 
@@ -85,9 +91,12 @@ public class OptionCycler : MonoBehaviour
             currentItem = itemsToCycle.Count - 1;
         }
 
-        cover.alpha = 1f;
-        float coverMod = 0.6f;
-        cover.transform.localScale = new Vector3(selectedScale * coverMod, selectedScale * coverMod, selectedScale * coverMod);
+        if (cover != null)
+        {
+            cover.alpha = 1f;
+            float coverMod = 0.6f;
+            cover.transform.localScale = new Vector3(selectedScale * coverMod, selectedScale * coverMod, selectedScale * coverMod);
+        }
         itemsToCycle[currentItem].transform.localScale = new Vector3(selectedScale, selectedScale, selectedScale);
     }
 }
