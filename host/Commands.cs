@@ -249,6 +249,11 @@ namespace Host {
 		}
 
 		static void SetMemberValue (object target, string name, object value) {
+			int index;
+			if (target is IList list && int.TryParse (name, out index)) {
+				list[index] = value;
+				return;
+			}
 			FieldInfo f = FindField (target.GetType (), name);
 			if (f != null) {
 				f.SetValue (target, value);

@@ -508,7 +508,7 @@ public class Ball : MonoBehaviour
 			{
 				mother.ShakeCam(2);
 				
-				if (mother.ball.lastOwner.ourTeam == mother.teamManager.playerTeam)
+				if (mother.ball.lastOwner != null && mother.ball.lastOwner.ourTeam == mother.teamManager.playerTeam)
 				{
 					mother.XPmgr.AddXP(mother.ball.lastOwner, -20, mother.ball.ourTransform.position);
 				}

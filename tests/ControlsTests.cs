@@ -94,6 +94,9 @@ namespace Kickmen.Tests {
 			Assert.Equal (ObjectDir.Right, me.ourDir);
 			play.Run ("axis Horizontal 0\nwait 0.1");
 			Assert.Equal (ObjectState.Idle, me.objectState);
+			// Left and a touch down: still left.
+			play.Run ("axis Horizontal -1\naxis Vertical -0.1\nwait 0.3\naxis Horizontal 0\naxis Vertical 0");
+			Assert.Equal (ObjectDir.Left, me.ourDir);
 		}
 
 		[Fact]

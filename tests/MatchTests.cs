@@ -37,6 +37,8 @@ namespace Kickmen.Tests {
 			Assert.Equal (0f, F (play, "QuickPlayMenu.QPwarning.alpha"));
 
 			int turf = (int)play.Get ("QuickPlayMenu.turfCycler.currentItem"), timeOfDay = (int)play.Get ("QuickPlayMenu.TODCycler.currentItem");
+			// A field of a list's value-type element: the time of day's colour.
+			play.Run ("set QuickPlayMenu.TODcolours." + (timeOfDay + 2) % 3 + ".r 0.25");
 			string screen = play.Run ("set QuickPlayMenu.TeamSize.value 4\nset QuickPlayMenu.MatchLength.value 25\nset QuickPlayMenu.BallWeight.value 0.8\n"
 				+ "call QuickPlayMenu.turfCycler.CycleDown\ncall QuickPlayMenu.weatherCycler.CycleUp\ncall QuickPlayMenu.weatherCycler.CycleUp\n"
 				+ "call QuickPlayMenu.VFXcycler.CycleDown\ncall QuickPlayMenu.BallType.CycleUp\ncall QuickPlayMenu.TODCycler.CycleDown\n"
@@ -54,6 +56,7 @@ namespace Kickmen.Tests {
 			Assert.Equal (true, play.Get ("QuickPlayMenu.loFiFX.enabled"));
 			Assert.Equal (Colorful.LoFiPalette.Preset.GameBoy, play.Get ("QuickPlayMenu.loFiFX.Palette"));
 			Assert.Equal (play.Get ("QuickPlayMenu.TODcolours." + (timeOfDay + 2) % 3), play.Get ("QuickPlayMenu.TODsprite.color"));
+			Assert.Equal (0.25f, ((Color)play.Get ("QuickPlayMenu.TODsprite.color")).r);
 		}
 
 		[Fact]
@@ -154,6 +157,20 @@ namespace Kickmen.Tests {
 			screen = play.Run ("set TeamManager.currentControlledPlayer.ourTransform.position 8,0,79\nwait 0.1\nshow");
 			Assert.Contains ("UIManager/goalText: GOAL! +1 POINT", screen);
 			Assert.Contains ("score: P1U 3 - 3 CPU", screen);
+		}
+
+		// Just after the kick-off nobody has owned the ball yet: it still bounces off the wall as any ball does.
+		// The referee's finder is disabled: he never takes the ball, even free to own it.
+		[Fact]
+		public void ABallNobodyOwnedHitsTheWallAndTheRefereeNeverTakesIt () {
+			Play play = KickedOff ();
+			Assert.Null (play.Get ("Ball.lastOwner"));
+			play.Run ("set Ball.lastPassedTo PLAYER_1_Striker_0\ncall Ball.SetToPosition 70,0.5,0 false\ncall Ball.Kick 40,0 0 70,0,0 false\nwait 0.5");
+			Assert.Null (play.Get ("Ball.lastPassedTo"));
+
+			play.Run ("set TeamManager.theRef.ballManager.CanOwnBall true\ncall Ball.SetToPosition " + V ((Vector3)play.Get ("TeamManager.theRef.ourTransform.position") + new Vector3 (0, 0.5f, 0)) + " false\nwait 0.1");
+			Assert.NotEqual (play.Get ("TeamManager.theRef"), play.Get ("Ball.ourOwner"));
+			Assert.Null (play.Get ("TeamManager.theRef.ballManager.ourBall"));
 		}
 
 		[Fact]

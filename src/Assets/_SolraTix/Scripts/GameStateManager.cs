@@ -69,6 +69,9 @@ public class GameStateManager : MonoBehaviour {
 
         if (mother.IsTraining()) return;
 
+        showingScorecard = false;
+        StopCoroutine("IncidentalShouting");
+        StopCoroutine("CollectiveCrowd");
         if (musicManager != null) {
             musicManager.EndCurrentTrack(0.01f);
             musicManager.PreloadTrack();

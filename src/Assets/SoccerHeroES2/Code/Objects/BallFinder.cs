@@ -1,8 +1,8 @@
 using UnityEngine;
 
-// A player's ball-collecting trigger. A free, collectible ball inside it becomes the player's while the player
-// CanOwnBall. CanOwnBall (turned off by a kick or a lost tackle) comes back here after a short while, so a
-// disabled finder (the referee's) never gives its player the ball.
+// A player's ball-collecting trigger. A free, collectible ball inside it becomes the player's while the finder is
+// enabled and the player CanOwnBall. CanOwnBall (turned off by a kick or a lost tackle) comes back here after a
+// short while. Trigger messages reach a disabled finder too, so it checks itself: the referee's never owns.
 public class BallFinder : MonoBehaviour {
 
 	public ObjectController controller;
@@ -42,7 +42,7 @@ public class BallFinder : MonoBehaviour {
 	}
 
 	void TryOwn (Ball b) {
-		if (controller.ballManager.CanOwnBall && b.IsCollectible && !b.GetIsOwned ()) {
+		if (enabled && controller.ballManager.CanOwnBall && b.IsCollectible && !b.GetIsOwned ()) {
 			OwnBall (b);
 		}
 	}

@@ -233,7 +233,7 @@ public class ObjectController : MonoBehaviour {
         if (AnglePrettyMuch(0)) {
             ourDir = ObjectDir.Right;
         }
-        if (AnglePrettyMuch(180)) {
+        if (AnglePrettyMuch(180) || AnglePrettyMuch(-180)) {
             ourDir = ObjectDir.Left;
         }
         if (AnglePrettyMuch(45)) {
