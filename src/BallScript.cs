@@ -72,6 +72,7 @@ public class Ball : MonoBehaviour
 	
 	public bool isInAftertouch;
 	float prevAftertouch;
+	float prevAIAftertouch;
 	
 	bool aiIsAftertouching;
 	Vector3 aiAftertouchTarget;
@@ -432,7 +433,7 @@ public class Ball : MonoBehaviour
 			
 		}
 		
-		prevAftertouch = curve;
+		prevAIAftertouch = curve;
 	}
 
 	IEnumerator RemoveAftertouchTrail()
@@ -469,6 +470,7 @@ public class Ball : MonoBehaviour
 		if (tempPreventCollection)
 		{
 			IsCollectible = false;
+			StopCoroutine("ReturnCollectible");
 			StartCoroutine("ReturnCollectible");
 		}
 		else

@@ -32,7 +32,7 @@ using UnityEngine; using System.Collections; using System.Collections.Generic; p
             //spawn them now
             float distIntoPitch = (mother.pitchManager.PitchDiameter / 2) - 10;
             Vector3 spawnHere = mother.pitchManager.CentrePoint.position + new Vector3(Random.Range(-distIntoPitch, distIntoPitch), 0f, Random.Range(-distIntoPitch, distIntoPitch));
-            if (Vector3.Distance(mother.pitchManager.CentrePoint.position, spawnHere) < (mother.pitchManager.PitchDiameter - 10)) {
+            if (Vector3.Distance(mother.pitchManager.CentrePoint.position, spawnHere) < (mother.pitchManager.PitchDiameter / 2 - 10)) {
                 ExtraTimeIcon i = Object.Instantiate(extraTimePrefab, spawnHere, Quaternion.identity) as ExtraTimeIcon;
                 i.Setup(this);
                 ouricons.Add(i);

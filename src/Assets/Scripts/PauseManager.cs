@@ -45,6 +45,7 @@ public class PauseManager : MonoBehaviour {
             pausedTextCanvasGroup.interactable = false;
             pausedTextCanvasGroup.blocksRaycasts = false;
             Cursor.visible = false;
+            QuitSureNo();
             returnButton.alpha = 0f;
             returnButton.interactable = false;
             returnButton.blocksRaycasts = false;

@@ -25,7 +25,7 @@ public class KickOffUI : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if (inKickOff) {
-            if (theText.text.StartsWith("KICK OFF")) {
+            if (theText.text.StartsWith("KICK OFF") || theText.text == "ENGAGE") {
                 theText.fontSize = Mathf.Lerp(theText.fontSize, 55f, 0.01f);
             } else {
                 theText.fontSize = Mathf.Lerp(theText.fontSize, 200f, 0.01f);

@@ -48,7 +48,7 @@ public class TheTimer : MonoBehaviour
 
 
         //update timer
-        theText.text = minutes.ToString( "00" ) + ":" + seconds.ToString("00");
+        theText.text = minutes.ToString( "00" ) + ":" + Mathf.Floor( seconds ).ToString("00");
 
 
         // check for GAMES STATE CHANGES

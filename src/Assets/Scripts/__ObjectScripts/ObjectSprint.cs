@@ -35,7 +35,7 @@ public class ObjectSprint : MonoBehaviour
 		if(controller.mother.skinMgr.ourSkinMode == SkinMode.DeathBall)
 			sprintTrail.TrailData.TrailMaterial = DBSprintMat;
 
-        stamina = Maths.GetFloatAsBetween(controller.mother.teamManager.teams[0].ourTeamProfile.Speed,0,1,.5f,1);
+        stamina = Maths.GetFloatAsBetween(controller.mother.teamManager.teams[Mathf.Max(controller.ourTeam, 0)].ourTeamProfile.Speed,0,1,.5f,1);
     }
 
     // Update is called once per frame

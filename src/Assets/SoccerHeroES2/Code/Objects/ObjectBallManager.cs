@@ -369,6 +369,7 @@ public class ObjectBallManager : MonoBehaviour {
 			float Distance = 1000000f;
 			ObjectController Rat = fovTargetObjects[UnityEngine.Random.Range 
 				                                         (0, fovTargetObjects.Count - 1)];
+			PassCandidate = null;
 			foreach (ObjectController oc in fovTargetObjects)
 			{
 				if (oc.ourHealth.healthState == HealthState.Damaged) continue;
@@ -410,6 +411,7 @@ public class ObjectBallManager : MonoBehaviour {
 		{
 			float Distance = 1000000f;
 			ObjectController Rat = Targets[UnityEngine.Random.Range(0, Targets.Count - 1)];
+			PassCandidate = null;
 			foreach (ObjectController pc in Targets)
 			{
 				if (pc.ourHealth.healthState == HealthState.Damaged) continue;

@@ -88,8 +88,8 @@ public class TeamManager : MonoBehaviour
                 if (player < playersPerTeam / 2)
                     type = PlayerType.Striker;
 
-                Color skinCol = skinTones[Random.Range(0, skinTones.Count - 1)];
-                Color hairCol = hairColours[Random.Range(0, hairColours.Count - 1)];
+                Color skinCol = skinTones[Random.Range(0, skinTones.Count)];
+                Color hairCol = hairColours[Random.Range(0, hairColours.Count)];
 
                 if (mother.skinMgr.ourSkinMode == SkinMode.DeathBall)
                     hairCol = DBHelmetCols[team];
@@ -146,7 +146,7 @@ public class TeamManager : MonoBehaviour
 
             teams[team].ourGoalie.ourPlayerType = PlayerType.Goalie;
 
-            Color goalieHairCol = hairColours[Random.Range(0, hairColours.Count - 1)];
+            Color goalieHairCol = hairColours[Random.Range(0, hairColours.Count)];
 
             if (mother.skinMgr.ourSkinMode == SkinMode.DeathBall)
                 goalieHairCol = DBHelmetCols[team];

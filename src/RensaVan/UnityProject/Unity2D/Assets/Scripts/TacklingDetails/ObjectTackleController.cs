@@ -461,7 +461,7 @@ public class ObjectTackleController : MonoBehaviour {
         skidMark.enableEmission = false;
         controller.ourRigidbody.velocity = Vector3.zero;
 
-        if (controller.mother.weatherManager.IsRaining())
+        if (tackleRainFX.activeSelf)
         {
             tackleRainFX.SetActive(false);
         }
