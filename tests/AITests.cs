@@ -244,5 +244,31 @@ namespace Kickmen.Tests {
 			play = KickedOff ();
 			Assert.DoesNotContain ("Unlocked achievement", Logged (play, "set TeamManager.teams.1.score 2\ncall TheTimer.EndMatch\nwait 6"));
 		}
+
+		// A goal kick goes to the clearest team-mate upfield, not to the one an opponent stands by.
+		[Fact]
+		public void GoalKickGoesToTheClearestTeamMateUpfield () {
+			Play play = KickedOff ();
+			TeamManager tm = play.Find<TeamManager> ();
+			Team team = tm.teams[1];
+			ObjectController keeper = team.ourGoalie, marked = team.players[0], clear = team.players[1];
+			Vector3 goal = team.ourGoal.ourTransform.position;
+			float up = team.opponentGoal.ourTransform.position.z > goal.z ? 1 : -1;
+			marked.ourTransform.position = goal + new Vector3 (-20, 0, 35 * up);
+			clear.ourTransform.position = goal + new Vector3 (20, 0, 35 * up);
+			foreach (ObjectController o in tm.teams[0].players) {
+				o.aiControl.isDisabled = true;
+				o.ourTransform.position = new Vector3 (-60, 0, -goal.z);
+			}
+			tm.teams[0].players[0].ourTransform.position = marked.ourTransform.position + new Vector3 (2, 0, 0);
+			keeper.ourTransform.position = goal + new Vector3 (0, 0, 8 * up);
+			keeper.ballManager.ourBallFinder.OwnBall (tm.mother.ball);
+			keeper.aiControl.SwitchState (new GoalieCollectBall (), true);
+			Assert.Equal ("GoalKick", keeper.aiControl.currentStateName);
+			play.WaitUntil (() => tm.mother.ball.ourOwner == null, 5);
+			Vector3 kick = tm.mother.ball.ourRigidbody.velocity;
+			string seen = V (kick) + " marked " + V (marked.ourTransform.position) + " clear " + V (clear.ourTransform.position) + " " + marked.aiControl.ClearnessRating + "/" + clear.aiControl.ClearnessRating;
+			Assert.True (Vector3.Angle (new Vector3 (kick.x, 0, kick.z), clear.ourTransform.position - keeper.ourTransform.position) < 15f, seen);
+		}
 	}
 }

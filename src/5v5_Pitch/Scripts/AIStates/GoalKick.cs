@@ -82,7 +82,7 @@ public class GoalKick : AIState {
 
 				//only consider players further up the field than us
 				if(isDownfield(ai,teamMate)){
-					if(teamMate.aiControl.ClearnessRating < bestPlayer.aiControl.ClearnessRating){
+					if(teamMate.aiControl.ClearnessRating > bestPlayer.aiControl.ClearnessRating){
 						bestPlayer = teamMate;
 					}
 				}
