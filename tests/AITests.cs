@@ -270,5 +270,21 @@ namespace Kickmen.Tests {
 			string seen = V (kick) + " marked " + V (marked.ourTransform.position) + " clear " + V (clear.ourTransform.position) + " " + marked.aiControl.ClearnessRating + "/" + clear.aiControl.ClearnessRating;
 			Assert.True (Vector3.Angle (new Vector3 (kick.x, 0, kick.z), clear.ourTransform.position - keeper.ourTransform.position) < 15f, seen);
 		}
+
+		// The coach offers the nearest pass opening that no opponent stands near: one that stands on it moves the offer on.
+		[Fact]
+		public void CoachOffersNoPassOpeningAnOpponentStandsNear () {
+			Play play = KickedOff ();
+			TeamManager tm = play.Find<TeamManager> ();
+			TeamCoach coach = tm.teams[1].ourCoach;
+			Vector3 from = tm.teams[1].ourGoal.ourTransform.position;
+			foreach (bool safe in new[] { false, true }) {
+				Vector3 nearest = coach.GetNearestPassOpening (from, safe);
+				tm.teams[0].players[1].ourTransform.position = nearest;
+				Vector3 offered = coach.GetNearestPassOpening (from, safe);
+				Assert.NotEqual (nearest, offered);
+				Assert.All (tm.teams[0].players, o => Assert.True (Vector3.Distance (o.ourTransform.position, offered) > 15f, V (offered)));
+			}
+		}
 	}
 }

@@ -312,7 +312,7 @@ public class TeamCoach : MonoBehaviour {
 				}
 
 				// Check whether there is an enemy within the sphere which implies that the center line is unsafe
-				var hit = Physics.SphereCastAll(sweepCentre, SweepDiameter, sweepCentre - ball.ourTransform.position, oppLayer);
+				var hit = Physics.SphereCastAll(sweepCentre, SweepDiameter, sweepCentre - ball.ourTransform.position, Mathf.Infinity, oppLayer);
 				foreach (var p in hit) {
 					Collider point = p.collider;
 					if (point == null) {
@@ -331,7 +331,7 @@ public class TeamCoach : MonoBehaviour {
 				}
 
 				// Check whether a ball passed this point would exclusively be in the possession of the opposing team
-				var hit2 = Physics.SphereCastAll(sweepCentre, SweepDiameter, sweepCentre - enemyGoal.ourTransform.position, oppLayer);
+				var hit2 = Physics.SphereCastAll(sweepCentre, SweepDiameter, sweepCentre - enemyGoal.ourTransform.position, Mathf.Infinity, oppLayer);
 				bool goodness = true;
 				foreach (var p in hit2) {
 					Collider point = p.collider;
@@ -381,7 +381,9 @@ public class TeamCoach : MonoBehaviour {
 					}
 				}
 				
-				return p;
+				if (openingIsClear) {
+					return p;
+				}
 			}
 		} else { // Prioritise points marked as valid passes first
 			PassOpenings.Sort(
@@ -402,7 +404,9 @@ public class TeamCoach : MonoBehaviour {
 					}
 				}
 				
-				return p;
+				if (openingIsClear) {
+					return p;
+				}
 			}
 		}
 
@@ -425,7 +429,9 @@ public class TeamCoach : MonoBehaviour {
 				}
 			}
 			
-			return p;
+			if (openingIsClear) {
+				return p;
+			}
 		}
 		
 		// Last resort: There's just no way we're making this pass
@@ -457,13 +463,13 @@ public class TeamCoach : MonoBehaviour {
 
 		
 		float parametric = Vector3.Distance(ourGoal.ourTransform.position + new Vector3(0f, 0f, tightness), target)/pitch.PitchDiameter;
-		AttackRoutes.Add(Vector3.Lerp(ourGoal.ourTransform.position, target + new Vector3(0f, 0f, tightness), parametric));
+		AttackRoutes.Add(Vector3.Lerp(ourGoal.ourTransform.position + new Vector3(0f, 0f, tightness), target, parametric));
 		
 		parametric = Vector3.Distance(ourGoal.ourTransform.position + new Vector3(defensiveNetWidth + pitch.GoalWidth/2f, 0f, tightness), target)/pitch.PitchDiameter;
 		AttackRoutes.Add(Vector3.Lerp(ourGoal.ourTransform.position + new Vector3(defensiveNetWidth + pitch.GoalWidth/2f, 0f, tightness), target, parametric));
 		
-		parametric = Vector3.Distance(ourGoal.ourTransform.position - new Vector3(defensiveNetWidth + pitch.GoalWidth/2f, 0f, tightness), target)/pitch.PitchDiameter;
-		AttackRoutes.Add(Vector3.Lerp(ourGoal.ourTransform.position - new Vector3(defensiveNetWidth + pitch.GoalWidth/2f, 0f, tightness), target, parametric));
+		parametric = Vector3.Distance(ourGoal.ourTransform.position - new Vector3(defensiveNetWidth + pitch.GoalWidth/2f, 0f, -tightness), target)/pitch.PitchDiameter;
+		AttackRoutes.Add(Vector3.Lerp(ourGoal.ourTransform.position - new Vector3(defensiveNetWidth + pitch.GoalWidth/2f, 0f, -tightness), target, parametric));
 
 		for (int i = 0; i < AttackRoutes.Count; i++) {
 			if (AttackRouteSubscribers[i]!=null) {
