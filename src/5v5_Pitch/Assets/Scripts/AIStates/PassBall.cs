@@ -132,7 +132,7 @@ public class PassBall : AIState {
 				goalNorth = true;
 			}
 
-			ObjectController passTo = validTeammates[Random.Range(0,validTeammates.Count-1)];
+			ObjectController passTo = validTeammates[Random.Range(0,validTeammates.Count)];
 
 			ObjectController mostOpen = null;
 			float bestClearnessRating = 0f;
@@ -144,6 +144,7 @@ public class PassBall : AIState {
 					if(vT.aiControl.ClearnessRating > bestClearnessRating){
 						bestClearnessRating = vT.aiControl.ClearnessRating;
 						passTo = vT;
+						mostOpen = null;
 					}
 				}
 
