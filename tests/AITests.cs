@@ -37,6 +37,55 @@ namespace Kickmen.Tests {
 			return ((UnityEngine.Object)clip).name;
 		}
 
+		// The ball at a player's feet, as when he wins it.
+		static void GiveBall (Ball ball, ObjectController p) {
+			if (ball.ourOwner != null) ball.ourOwner.ballManager.DisownBall ();
+			p.ballManager.ourBallFinder.OwnBall (ball);
+		}
+
+		// Five a side, our striker on the ball and his partner up in their half: one of their defenders marks the partner;
+		// when that marker wins the ball himself he dribbles on, his run 15 ahead of him along the ground.
+		[Fact]
+		public void MarkerWhoWinsTheBallDribblesOn () {
+			Play play = KickedOff ("set QuickPlayMenu.TeamSize.value 5\nwait 0.1\n");
+			TeamManager tm = play.Find<TeamManager> ();
+			Ball ball = tm.mother.ball;
+			GiveBall (ball, tm.teams[0].players[0]);
+			ObjectController partner = tm.teams[0].players[1], marker = null;
+			partner.ourTransform.position = new Vector3 (15, partner.ourTransform.position.y, 40);
+			play.WaitUntil (() => (marker = tm.teams[1].players.Find (p => p.aiControl.currentStateName == "MarkPlayer")) != null, 10, 1f / 60);
+			GiveBall (ball, marker);
+			play.WaitUntil (() => marker.aiControl.currentStateName != "MarkPlayer", 5, 1f / 60);
+			Vector3 run = marker.aiControl.desiredPosition - marker.ourTransform.position;
+			Assert.Equal ("DribbleTowardsGoal", marker.aiControl.currentStateName);
+			Assert.True (Mathf.Abs (new Vector2 (run.x, run.z).magnitude - 15f) < 1f && Mathf.Abs (run.y) < 0.5f, V (run));
+		}
+
+		// While the pad's man charges a tackle, a dribbler who takes fright and turns to pass stops to look up: 10 on towards the goal.
+		[Fact]
+		public void DribblerWhoTurnsToPassUnderAChargingTackleStopsToLookUp () {
+			Play play = KickedOff ();
+			TeamManager tm = play.Find<TeamManager> ();
+			ObjectController dribbler = tm.teams[1].players[0];
+			ObjectAI ai = dribbler.aiControl;
+			play.Run ("set TeamManager.currentControlledPlayer.tackleController.chargingTackle true");
+			int passes = 0;
+			for (int trial = 0; trial < 20; trial++) {
+				play.WaitUntil (() => ai.currentStateName != "PassBall" && dribbler.ballManager.CanOwnBall, 5, 1f / 60);
+				dribbler.ourTransform.position = new Vector3 (0, dribbler.ourTransform.position.y, 30);
+				GiveBall (tm.mother.ball, dribbler);
+				for (int f = 0; f < 600 && tm.mother.ball.ourOwner == dribbler && ai.currentStateName != "PassBall"; f++) {
+					play.Run ("wait 0.0167");
+				}
+				if (ai.currentStateName == "PassBall") {
+					passes++;
+					Vector3 run = ai.desiredPosition - dribbler.ourTransform.position;
+					Assert.True (Vector3.Distance (run, new Vector3 (0, 0, -10)) < 0.5f, V (run));
+				}
+			}
+			Assert.True (passes > 0);
+		}
+
 		// Left to itself to full time, five a side: both teams win and lose the ball; team 1's AI dribbles, passes,
 		// shoots on goal and scores; team 0's players that the pad does not hold chase, attack, mark and block;
 		// the keepers stay near their goals; the coaches' attack routes reach the defenders subscribed to them.

@@ -52,7 +52,7 @@ public class ReceiveCrossAndShoot : AIState
 		{
 			Vector3 position3 = ai.opponentGoal.ourTransform.position;
 			Vector3 position4 = position3;
-			position4.x -= ai.controller.mother.pitchManager.GoalWidth / 2f + 0.1f;
+			position4.x -= ai.controller.mother.pitchManager.GoalWidth / 2f - 0.1f;
 			Vector3 position5 = position3;
 			position5.x += ai.controller.mother.pitchManager.GoalWidth / 2f - 0.1f;
 			float goalWidth = ai.controller.mother.pitchManager.GoalWidth;

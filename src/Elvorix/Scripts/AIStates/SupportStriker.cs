@@ -111,7 +111,7 @@ public class SupportStriker : AIState {
 					direction = -1f;
 				}
 				Vector3 chosenAheadPosition = (ballOwner.mother.teamManager.teams[ballOwner.ourTeam].opponentGoal.ourTransform.position 
-				                         + new Vector3(0f, 20f*direction, 0f));
+				                         + new Vector3(0f, 0f, -20f*direction));
 				chosenAheadPosition.x += Random.Range(-20,20);
 				chosenAheadPosition.z += Random.Range(-10,10);
 
@@ -127,7 +127,7 @@ public class SupportStriker : AIState {
 			              ballOwner.ourTransform.position) < minDistanceToBall){
 
 				ai.desiredPosition = ChooseRandomPosition(ai);
-				ai.nextPositionUpdate = Random.Range(1,2) + 2f*Random.Range(0f,ai.teamProfile.Spread);
+				ai.nextPositionUpdate = Random.Range(1f,2f) + 2f*Random.Range(0f,ai.teamProfile.Spread);
 
 			//NEXT, MARKOFF (random) LOGIC
 			} else if(!CanSeePlayerFrom(ai.controller.ourTransform.position,ballOwner) && OffMarkCooldown()){
@@ -135,7 +135,7 @@ public class SupportStriker : AIState {
 				ai.desiredPosition = ChooseRandomPosition(ai);
 				RefreshMarkCooldown();
 				ai.nextPositionUpdate = 
-					(Random.Range(1,2) + 2f*Random.Range(0f,ai.teamProfile.Spread)) * ai.teamProfile.ResponseMultiplier(ai.controller.ourPlayerType);
+					(Random.Range(1f,2f) + 2f*Random.Range(0f,ai.teamProfile.Spread)) * ai.teamProfile.ResponseMultiplier(ai.controller.ourPlayerType);
 
 			} else {
 
@@ -159,10 +159,11 @@ public class SupportStriker : AIState {
 				   && ballOwner.aiControl.SuggestState(new PassTo(ai.controller),true)){
 					ai.desiredPosition = ai.controller.ourTransform.position;
 					ai.SwitchState(new ReceiveCrossAndShoot(),true);
+					return;
 				}
 
 				ai.nextPositionUpdate = 
-					(Random.Range(1,2) + 2f*Random.Range(0f,ai.teamProfile.Spread))  * ai.teamProfile.ResponseMultiplier(ai.controller.ourPlayerType);
+					(Random.Range(1f,2f) + 2f*Random.Range(0f,ai.teamProfile.Spread))  * ai.teamProfile.ResponseMultiplier(ai.controller.ourPlayerType);
 			}
 
 
@@ -182,7 +183,7 @@ public class SupportStriker : AIState {
 		//make sure there's no defenders between us and the ball
 
 		Vector3 leftPoint = goal;
-		leftPoint.x -= (ai.controller.mother.pitchManager.GoalWidth/2f) + 0.1f;
+		leftPoint.x -= (ai.controller.mother.pitchManager.GoalWidth/2f) - 0.1f;
 		Vector3 rightPoint = goal;
 		rightPoint.x += (ai.controller.mother.pitchManager.GoalWidth/2f) - 0.1f;
 
@@ -248,7 +249,7 @@ public class SupportStriker : AIState {
 			coachSuggestedPosition = ai.coach.GetNearestPassOpening(ai.controller.ourTransform.position,false);
 			
 			if(coachSuggestedPosition != ai.controller.ourTransform.position){
-				ai.desiredPosition = coachSuggestedPosition;
+				return coachSuggestedPosition;
 			}
 		}
 

@@ -243,6 +243,7 @@ public class ObjectAI : MonoBehaviour {
 
     private IEnumerator OffsideResponseTimer() {
 
+        offsideActive = true;
         float moveTime = Random.Range(0f, 4f);
         float timer = 0;
         for (timer = 0; timer < offsideTime - moveTime; timer += Time.deltaTime) {
@@ -250,7 +251,6 @@ public class ObjectAI : MonoBehaviour {
         }
 
         SuspendState(new OffsideResponse(offside));
-        offsideActive = true;
         float waitTime = Random.Range(2f, 3f);
         for(timer = 0; timer < waitTime; timer += Time.deltaTime) {
             yield return 0;
@@ -335,7 +335,7 @@ public class ObjectAI : MonoBehaviour {
             }
         }
 
-        nextPositionUpdate -= (1* Time.deltaTime*Time.timeScale);
+        nextPositionUpdate -= (1* Time.deltaTime);
         if (nextPositionUpdate <= 0) {
             return true;
         }
@@ -345,7 +345,7 @@ public class ObjectAI : MonoBehaviour {
     private Vector3 GetClearDesiredPosition() {
 
         if (ClearDesPosCount > 0f) {
-            ClearDesPosCount -= (1.0f * Time.deltaTime*Time.timeScale);
+            ClearDesPosCount -= (1.0f * Time.deltaTime);
             return desiredPosition;
         }
         if(controller.ourTeam < 0) {

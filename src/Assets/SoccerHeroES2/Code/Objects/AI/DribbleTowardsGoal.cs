@@ -193,6 +193,7 @@ public class DribbleTowardsGoal : AIState
 						else ai.SwitchState(new LongClearBall());
 						break;
 			}
+			return;
 		}
 		
 		bestDir = (Quaternion.AngleAxis(UnityEngine.Random.Range(-5f, 5f),Vector3.up) * bestDir);

@@ -96,7 +96,7 @@ public class ScrambleForBall : AIState
 				}
 				ai.desiredPosition = ai.subscribedPosition;
 				ai.spIsDirty	= false;
-				ai.nextPositionUpdate = UnityEngine.Random.Range(0, 1) + 2.0f * UnityEngine.Random.Range(0f, ai.teamProfile.Spread);
+				ai.nextPositionUpdate = UnityEngine.Random.Range(0f, 1f) + 2.0f * UnityEngine.Random.Range(0f, ai.teamProfile.Spread);
 				return;
 			}
 		}
@@ -165,6 +165,7 @@ public class ScrambleForBall : AIState
 						if (ai.controller.mother.ball.ourOwner.aiControl.markCountDefenders == 0)
 						{
 							ai.SwitchState(new AttackStriker());
+							return;
 						}
 						foreach (ObjectController p in ai.controller.theTeamManager.teams[ai.controller.enemyTeam].players)
 						{

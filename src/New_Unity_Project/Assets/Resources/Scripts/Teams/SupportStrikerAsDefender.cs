@@ -80,7 +80,7 @@ public class SupportStrikerAsDefender : AIState
             {
                 ai.desiredPosition = ai.subscribedPosition;
                 ai.spIsDirty = false;
-                ai.nextPositionUpdate = Random.Range(0, 1) + (2f * Random.Range(0f, ai.teamProfile.Spread));
+                ai.nextPositionUpdate = Random.Range(0f, 1f) + (2f * Random.Range(0f, ai.teamProfile.Spread));
                 return;
             }
 
@@ -94,14 +94,14 @@ public class SupportStrikerAsDefender : AIState
                 if (Vector3.Distance(ai.controller.ourTransform.position, our.ourTransform.position) < minDistanceToBall)
                 {
                     ai.desiredPosition = ChooseRandomPosition(ai);
-                    ai.nextPositionUpdate = Random.Range(1, 2) + (2f * Random.Range(0f, ai.teamProfile.Spread));
+                    ai.nextPositionUpdate = Random.Range(1f, 2f) + (2f * Random.Range(0f, ai.teamProfile.Spread));
                     return;
                 }
 
                 if (!CanSeePlayerFrom(ai.controller.ourTransform.position, our))
                 {
                     ai.desiredPosition = ChooseRandomPosition(ai);
-                    ai.nextPositionUpdate = (Random.Range(1, 2) + (2f * Random.Range(0f, ai.teamProfile.Spread)))
+                    ai.nextPositionUpdate = (Random.Range(1f, 2f) + (2f * Random.Range(0f, ai.teamProfile.Spread)))
                                                 * ai.teamProfile.ResponseMultiplier(ai.controller.ourPlayerType);
                     return;
                 }
@@ -125,7 +125,7 @@ public class SupportStrikerAsDefender : AIState
                     }
                 }
 
-                ai.nextPositionUpdate = (Random.Range(1, 2) + (2f * Random.Range(0f, ai.teamProfile.Spread)))
+                ai.nextPositionUpdate = (Random.Range(1f, 2f) + (2f * Random.Range(0f, ai.teamProfile.Spread)))
                                          * ai.teamProfile.ResponseMultiplier(ai.controller.ourPlayerType);
                 return;
             }
@@ -187,7 +187,7 @@ public class SupportStrikerAsDefender : AIState
 
     bool PositionInOurHalf(Vector3 pos, ObjectAI ai)
     {
-        Vector3 goalDirection = ai.opponentGoal.ourTransform.position;
+        Vector3 goalDirection = ai.ourGoal.ourTransform.position;
         return (goalDirection.z < ai.controller.mother.pitchManager.CentrePoint.position.z) ==
                 (pos.z < ai.controller.mother.pitchManager.CentrePoint.position.z);
     }
