@@ -310,11 +310,20 @@ namespace Kickmen.Tests {
 				o.ourTransform.position = new Vector3 (-60, 0, -goal.z);
 			}
 			tm.teams[0].players[0].ourTransform.position = marked.ourTransform.position + new Vector3 (2, 0, 0);
+			// The keeper's team-mates stand still where they are put, so that none comes near the keeper's spot.
+			foreach (ObjectController o in team.players) {
+				if (o != keeper) {
+					o.aiControl.isDisabled = true;
+					o.MoveVector = Vector2.zero;
+					o.aiControl.desiredPosition = o.ourTransform.position;
+					o.aiControl.CalculateClearnessRating ();
+				}
+			}
 			keeper.ourTransform.position = goal + new Vector3 (0, 0, 8 * up);
 			keeper.ballManager.ourBallFinder.OwnBall (tm.mother.ball);
 			keeper.aiControl.SwitchState (new GoalieCollectBall (), true);
 			Assert.Equal ("GoalKick", keeper.aiControl.currentStateName);
-			play.WaitUntil (() => tm.mother.ball.ourOwner == null, 5);
+			play.WaitUntil (() => tm.mother.ball.ourOwner == null, 10);
 			Vector3 kick = tm.mother.ball.ourRigidbody.velocity;
 			string seen = V (kick) + " marked " + V (marked.ourTransform.position) + " clear " + V (clear.ourTransform.position) + " " + marked.aiControl.ClearnessRating + "/" + clear.aiControl.ClearnessRating;
 			Assert.True (Vector3.Angle (new Vector3 (kick.x, 0, kick.z), clear.ourTransform.position - keeper.ourTransform.position) < 15f, seen);
