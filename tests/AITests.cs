@@ -320,7 +320,7 @@ namespace Kickmen.Tests {
 				}
 			}
 			keeper.ourTransform.position = goal + new Vector3 (0, 0, 8 * up);
-			keeper.ballManager.ourBallFinder.OwnBall (tm.mother.ball);
+			GiveBall (tm.mother.ball, keeper);
 			keeper.aiControl.SwitchState (new GoalieCollectBall (), true);
 			Assert.Equal ("GoalKick", keeper.aiControl.currentStateName);
 			play.WaitUntil (() => tm.mother.ball.ourOwner == null, 10);
