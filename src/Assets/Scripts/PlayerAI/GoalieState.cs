@@ -20,12 +20,12 @@ public class GoalieState : AIState
 		ObjectController ourOwner = ai.controller.mother.ball.ourOwner;
 		if (ourOwner == null || ourOwner.ourTeam == ai.controller.ourTeam)
 		{
-			float d = -6f;
+			float intoPitch = -6f;
 			if (ai.ourGoal.ourTransform.position.z < ai.controller.mother.pitchManager.CentrePoint.position.z)
 			{
-				d = 6f;
+				intoPitch = 6f;
 			}
-			ai.desiredPosition = ai.ourGoal.ourTransform.position + new Vector3((float)UnityEngine.Random.Range(-3, 3), 0f, d);
+			ai.desiredPosition = ai.ourGoal.ourTransform.position + new Vector3(UnityEngine.Random.Range(-3, 3), 0f, intoPitch);
 		}
 		else if (ourOwner.ourTeam != ai.controller.ourTeam)
 		{
@@ -36,18 +36,18 @@ public class GoalieState : AIState
 	private Vector3 GetPosBetweenBallAndGoalMouth(ObjectAI ai)
 	{
 		float x = Maths.GetFloatAsBetween(ai.controller.mother.ball.ourTransform.position.x, -ai.controller.mother.pitchManager.PitchDiameter / 2f, ai.controller.mother.pitchManager.PitchDiameter / 2f, -ai.ourGoal.GoalWidthActual, ai.ourGoal.GoalWidthActual);
-		float d = -6f;
+		float intoPitch = -6f;
 		if (ai.ourGoal.ourTransform.position.z < ai.controller.mother.pitchManager.CentrePoint.position.z)
 		{
-			d = 6f;
+			intoPitch = 6f;
 		}
-		Vector3 vector = ai.ourGoal.ourTransform.position + new Vector3(x, 0f, d);
-		Vector3 b = Vector3.Lerp(vector, ai.controller.mother.ball.ourTransform.position, UnityEngine.Random.Range(0.8f, 0.9f));
-		if (Vector3.Distance(b, vector) > this.aggressiveCollectionRadius)
+		Vector3 goalMouth = ai.ourGoal.ourTransform.position + new Vector3(x, 0f, intoPitch);
+		Vector3 target = Vector3.Lerp(goalMouth, ai.controller.mother.ball.ourTransform.position, UnityEngine.Random.Range(0.8f, 0.9f));
+		if (Vector3.Distance(target, goalMouth) > this.aggressiveCollectionRadius)
 		{
-			b = vector;
+			target = goalMouth;
 		}
-		return b;
+		return target;
 	}
 
 	public override void OnExit(ObjectAI ai)
@@ -61,15 +61,15 @@ public class GoalieState : AIState
 
 	public override void OnUpdate(ObjectAI ai)
 	{
-		Vector3 position = ai.controller.mother.ball.ourTransform.position;
-		ai.controller.LookAt(position);
-		Vector3 position2 = ai.ourGoal.ourTransform.position;
-		float d = -6f;
+		Vector3 ballPos = ai.controller.mother.ball.ourTransform.position;
+		ai.controller.LookAt(ballPos);
+		Vector3 goalMouth = ai.ourGoal.ourTransform.position;
+		float intoPitch = -6f;
 		if (ai.ourGoal.ourTransform.position.z < ai.controller.mother.pitchManager.CentrePoint.position.z)
 		{
-			d = 6f;
+			intoPitch = 6f;
 		}
-		position2.z += d;
+		goalMouth.z += intoPitch;
 		if (ai.controller.mother.ball.GetIsOwned() && ai.controller.ballManager.ourBall != null)
 		{
 			ai.LogMessage("Clearing the ball!");
@@ -80,20 +80,20 @@ public class GoalieState : AIState
 		{
 			if (Vector3.Distance(ai.controller.mother.ball.ourTransform.position, ai.ourGoal.ourTransform.position) < this.aggressiveCollectionRadius)
 			{
-				Vector3 position3 = ai.controller.mother.ball.ourTransform.position;
-				Vector3 position4 = position2;
-				position4.x -= ai.controller.mother.pitchManager.GoalWidth / 2f;
-				Vector3 position5 = position2;
-				position5.x += ai.controller.mother.pitchManager.GoalWidth / 2f;
-				float d2 = Vector3.Angle(position3 - position4, position3 - position5) / 2f;
-				float num = this.safetyRadius / Mathf.Tan(0.0174532924f * d2);
-				num = Mathf.Max(num, this.maxDistanceToBall);
-				float num2 = Mathf.Min(Vector3.Distance(position4, position3), Vector3.Distance(position5, position3));
-				num = Mathf.Min(num, num2);
-				Vector3 a3 = position2 - position3;
-				a3.y = 0f;
-				Vector3 position6 = position3 + a3.normalized * num;
-				ai.desiredPosition = position3;
+				Vector3 looseBallPos = ai.controller.mother.ball.ourTransform.position;
+				Vector3 leftPost = goalMouth;
+				leftPost.x -= ai.controller.mother.pitchManager.GoalWidth / 2f;
+				Vector3 rightPost = goalMouth;
+				rightPost.x += ai.controller.mother.pitchManager.GoalWidth / 2f;
+				float halfAngle = Vector3.Angle(looseBallPos - leftPost, looseBallPos - rightPost) / 2f;
+				float standOffDist = this.safetyRadius / Mathf.Tan(Mathf.Deg2Rad * halfAngle);
+				standOffDist = Mathf.Max(standOffDist, this.maxDistanceToBall);
+				float nearestPostDist = Mathf.Min(Vector3.Distance(leftPost, looseBallPos), Vector3.Distance(rightPost, looseBallPos));
+				standOffDist = Mathf.Min(standOffDist, nearestPostDist);
+				Vector3 toGoalMouth = goalMouth - looseBallPos;
+				toGoalMouth.y = 0f;
+				Vector3 guardPos = looseBallPos + toGoalMouth.normalized * standOffDist;
+				ai.desiredPosition = looseBallPos;
 				ai.nextPositionUpdate = 0.1f * ai.teamProfile.GetAIValue("GoalieResponse");
 				return;
 			}
@@ -103,12 +103,12 @@ public class GoalieState : AIState
 		}
 		else if (ai.controller.mother.ball.GetIsOwned() && ai.controller.mother.ball.ourOwner.ourTeam != ai.controller.ourTeam)
 		{
-			Vector3 position7 = ai.controller.mother.ball.ourOwner.ourTransform.position;
-			Vector3 position8 = ai.controller.mother.ball.ourOwner.ourTransform.position;
-			position8.y = 0f;
-			Vector3 position9 = ai.ourGoal.ourTransform.position;
-			position9.y = 0f;
-			if (Vector3.Distance(position8, position9) < this.ultraDanger)
+			Vector3 ownerPos = ai.controller.mother.ball.ourOwner.ourTransform.position;
+			Vector3 ownerFlatPos = ai.controller.mother.ball.ourOwner.ourTransform.position;
+			ownerFlatPos.y = 0f;
+			Vector3 goalFlatPos = ai.ourGoal.ourTransform.position;
+			goalFlatPos.y = 0f;
+			if (Vector3.Distance(ownerFlatPos, goalFlatPos) < this.ultraDanger)
 			{
 				ai.desiredPosition = ai.controller.mother.ball.ourTransform.position;
 				ai.nextPositionUpdate = 0.1f;
@@ -116,22 +116,22 @@ public class GoalieState : AIState
 			}
 			if (Vector3.Distance(ai.controller.mother.ball.ourOwner.ourTransform.position, ai.ourGoal.ourTransform.position) < this.aggressiveCollectionRadius)
 			{
-				Vector3 position10 = position2;
-				position10.x -= ai.controller.ourGoal.GoalWidthActual / 2f;
-				Vector3 position11 = position2;
-				position11.x += ai.controller.ourGoal.GoalWidthActual / 2f;
-				float d3 = Vector3.Angle(position7 - position10, position7 - position11) / 2f;
-				float num = this.safetyRadius / Mathf.Tan(0.0174532924f * d3);
-				num = Mathf.Max(num, this.maxDistanceToBall);
-				float num2 = Mathf.Min(Vector3.Distance(position10, position7), Vector3.Distance(position11, position7));
-				num = Mathf.Min(num, num2);
-				Vector3 a3 = -(position7 - position2).normalized;
-				Vector3 position12 = position2 - a3.normalized * num;
-				ai.desiredPosition = position12 + new Vector3(UnityEngine.Random.Range(-2f, 2f), 0f, 0f);
+				Vector3 leftPost = goalMouth;
+				leftPost.x -= ai.controller.ourGoal.GoalWidthActual / 2f;
+				Vector3 rightPost = goalMouth;
+				rightPost.x += ai.controller.ourGoal.GoalWidthActual / 2f;
+				float halfAngle = Vector3.Angle(ownerPos - leftPost, ownerPos - rightPost) / 2f;
+				float standOffDist = this.safetyRadius / Mathf.Tan(Mathf.Deg2Rad * halfAngle);
+				standOffDist = Mathf.Max(standOffDist, this.maxDistanceToBall);
+				float nearestPostDist = Mathf.Min(Vector3.Distance(leftPost, ownerPos), Vector3.Distance(rightPost, ownerPos));
+				standOffDist = Mathf.Min(standOffDist, nearestPostDist);
+				Vector3 toGoalMouth = -(ownerPos - goalMouth).normalized;
+				Vector3 guardPos = goalMouth - toGoalMouth.normalized * standOffDist;
+				ai.desiredPosition = guardPos + new Vector3(UnityEngine.Random.Range(-2f, 2f), 0f, 0f);
 				ai.nextPositionUpdate = 0.5f * ai.teamProfile.GetAIValue("GoalieResponse");
 				return;
 			}
-			ai.desiredPosition = Vector3.Lerp(position, position2, 0.8f);
+			ai.desiredPosition = Vector3.Lerp(ballPos, goalMouth, 0.8f);
 			ai.nextPositionUpdate = 0.1f * ai.teamProfile.GetAIValue("GoalieResponse");
 			return;
 		}
