@@ -38,31 +38,31 @@ public class ObserveShot : AIState
 		{
 			ai.controller.mother.ball.SetAIAftertouchTarget(ai.controller.mother.ball.ourTransform.position + new Vector3(0f, 1000f, 0f));
 		}
-		ObjectController objectController = ai.controller;
-		foreach (ObjectController objectController2 in ai.controller.theTeamManager.teams[ai.controller.ourTeam].players)
+		ObjectController closestTeamMate = ai.controller;
+		foreach (ObjectController teamMate in ai.controller.theTeamManager.teams[ai.controller.ourTeam].players)
 		{
-			if (Vector3.Distance(ai.controller.mother.ball.ourTransform.position, objectController2.ourTransform.position) < Vector3.Distance(ai.controller.mother.ball.ourTransform.position, objectController.ourTransform.position))
+			if (Vector3.Distance(ai.controller.mother.ball.ourTransform.position, teamMate.ourTransform.position) < Vector3.Distance(ai.controller.mother.ball.ourTransform.position, closestTeamMate.ourTransform.position))
 			{
-				objectController = objectController2;
+				closestTeamMate = teamMate;
 			}
 		}
-		if (objectController == ai.controller)
+		if (closestTeamMate == ai.controller)
 		{
-			ObjectController objectController3 = ai.controller.theTeamManager.teams[ai.controller.enemyTeam].players[0];
-			foreach (ObjectController objectController4 in ai.controller.theTeamManager.teams[ai.controller.enemyTeam].players)
+			ObjectController closestOpponent = ai.controller.theTeamManager.teams[ai.controller.enemyTeam].players[0];
+			foreach (ObjectController opponent in ai.controller.theTeamManager.teams[ai.controller.enemyTeam].players)
 			{
-				if (Vector3.Distance(ai.controller.mother.ball.ourTransform.position, objectController4.ourTransform.position) < Vector3.Distance(ai.controller.mother.ball.ourTransform.position, objectController3.ourTransform.position))
+				if (Vector3.Distance(ai.controller.mother.ball.ourTransform.position, opponent.ourTransform.position) < Vector3.Distance(ai.controller.mother.ball.ourTransform.position, closestOpponent.ourTransform.position))
 				{
-					objectController3 = objectController4;
+					closestOpponent = opponent;
 				}
 			}
-			if (Vector3.Distance(ai.controller.mother.ball.ourTransform.position, objectController.ourTransform.position) > Vector3.Distance(ai.controller.mother.ball.ourTransform.position, objectController3.ourTransform.position))
+			if (Vector3.Distance(ai.controller.mother.ball.ourTransform.position, closestTeamMate.ourTransform.position) > Vector3.Distance(ai.controller.mother.ball.ourTransform.position, closestOpponent.ourTransform.position))
 			{
-				foreach (ObjectController objectController5 in ai.controller.theTeamManager.teams[ai.controller.ourTeam].players)
+				foreach (ObjectController teamMate in ai.controller.theTeamManager.teams[ai.controller.ourTeam].players)
 				{
-					if (objectController5 != ai.controller)
+					if (teamMate != ai.controller)
 					{
-						objectController5.aiControl.SuggestState(new ScrambleForBall(0f), true);
+						teamMate.aiControl.SuggestState(new ScrambleForBall(0f), true);
 					}
 				}
 				ai.SwitchState(new ScrambleForBall(0f), true);
