@@ -45,9 +45,9 @@ public class RandomWanderState : AIState
 			return;
 		}
 		float goalWidth = ai.controller.mother.pitchManager.GoalWidth;
-		Vector3 vector = new Vector3(UnityEngine.Random.Range(-goalWidth * 3f, goalWidth), 0f, 0f);
-		Vector3 vector2 = new Vector3(0f, (float)((ai.opponentGoal.ourTransform.position.y < ai.ourGoal.ourTransform.position.y) ? 30 : -30), 0f);
-		ai.desiredPosition = Vector3.Lerp(ai.controller.mother.ball.ourTransform.position + vector, ai.ourGoal.ourTransform.position + vector + vector2, UnityEngine.Random.value);
-		ai.nextPositionUpdate = (float)UnityEngine.Random.Range(1f, 2f) * ai.teamProfile.ResponseMultiplier(ai.controller.ourPlayerType);
+		Vector3 sideOffset = new Vector3(UnityEngine.Random.Range(-goalWidth * 3f, goalWidth), 0f, 0f);
+		Vector3 ownGoalOffset = new Vector3(0f, (ai.opponentGoal.ourTransform.position.y < ai.ourGoal.ourTransform.position.y) ? 30f : -30f, 0f);
+		ai.desiredPosition = Vector3.Lerp(ai.controller.mother.ball.ourTransform.position + sideOffset, ai.ourGoal.ourTransform.position + sideOffset + ownGoalOffset, UnityEngine.Random.value);
+		ai.nextPositionUpdate = UnityEngine.Random.Range(1f, 2f) * ai.teamProfile.ResponseMultiplier(ai.controller.ourPlayerType);
 	}
 }
