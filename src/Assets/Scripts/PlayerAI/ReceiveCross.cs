@@ -50,35 +50,35 @@ public class ReceiveCrossAndShoot : AIState
 		}
 		if (!this.takenShot)
 		{
-			Vector3 position3 = ai.opponentGoal.ourTransform.position;
-			Vector3 position4 = position3;
-			position4.x -= ai.controller.mother.pitchManager.GoalWidth / 2f - 0.1f;
-			Vector3 position5 = position3;
-			position5.x += ai.controller.mother.pitchManager.GoalWidth / 2f - 0.1f;
+			Vector3 goalPos = ai.opponentGoal.ourTransform.position;
+			Vector3 leftPost = goalPos;
+			leftPost.x -= ai.controller.mother.pitchManager.GoalWidth / 2f - 0.1f;
+			Vector3 rightPost = goalPos;
+			rightPost.x += ai.controller.mother.pitchManager.GoalWidth / 2f - 0.1f;
 			float goalWidth = ai.controller.mother.pitchManager.GoalWidth;
-			bool flag = false;
-			Vector3 position6 = position4;
-			for (float x = position4.x; x <= position5.x; x += goalWidth / 8f)
+			bool goalInSight = false;
+			Vector3 aimPoint = leftPost;
+			for (float x = leftPost.x; x <= rightPost.x; x += goalWidth / 8f)
 			{
-				position6.x = x;
-				Vector3 a = position6 - ai.controller.ourTransform.position;
+				aimPoint.x = x;
+				Vector3 toAimPoint = aimPoint - ai.controller.ourTransform.position;
 				RaycastHit raycastHit;
-				Physics.Raycast(ai.controller.ourTransform.position, a, out raycastHit, a.magnitude, 8704);
+				Physics.Raycast(ai.controller.ourTransform.position, toAimPoint, out raycastHit, toAimPoint.magnitude, 8704);
 				if (raycastHit.collider != null && this.IsTheirGoal(raycastHit.collider.gameObject, ai))
 				{
-					flag = true;
+					goalInSight = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!goalInSight)
 			{
 				ai.SwitchState(new DribbleTowardsGoal(0f), true);
 				return;
 			}
-			Vector3 a2 = position6 - ai.controller.ourTransform.position;
+			Vector3 shotDir = aimPoint - ai.controller.ourTransform.position;
 			float maxKickStrength = ai.controller.ballManager.maxKickStrength;
 			ai.controller.SetObjectState(ObjectState.Running);
-			ai.controller.ballManager.DoKick(new Vector3(a2.x, a2.z), maxKickStrength, maxKickStrength / 3f, false, true);
+			ai.controller.ballManager.DoKick(new Vector3(shotDir.x, shotDir.z), maxKickStrength, maxKickStrength / 3f, false, true);
 			this.takenShot = true;
 			ai.nextPositionUpdate = 0.1f;
 			return;
