@@ -32,14 +32,14 @@ public class PassTo : AIState
 	{
 		if (this.delay > 0f)
 		{
-			float num = 10f * Time.deltaTime;
-			this.delay -= num;
-			ai.nextPositionUpdate = num;
+			float step = 10f * Time.deltaTime;
+			this.delay -= step;
+			ai.nextPositionUpdate = step;
 			return;
 		}
-		Vector3 vector = this.passTarget.ourTransform.position;
+		Vector3 targetPos = this.passTarget.ourTransform.position;
 		ai.controller.SetObjectState(ObjectState.Running);
-		ai.controller.ballManager.DoKick(ai.GetMoveVector(ai.controller.ourTransform.position, vector), ai.controller.ballManager.maxKickStrength, 0f, true, false);
+		ai.controller.ballManager.DoKick(ai.GetMoveVector(ai.controller.ourTransform.position, targetPos), ai.controller.ballManager.maxKickStrength, 0f, true, false);
 		foreach (ObjectController objectController in ai.controller.theTeamManager.teams[ai.controller.enemyTeam].players)
 		{
 			objectController.aiControl.SuggestState(new ScrambleForBall(objectController.aiControl.teamProfile.GetAIValue("BallInterceptionDelay")), true);

@@ -33,12 +33,12 @@ public class ReceiveBall : AIState
 		}
 		else if (ai.controller.ballManager.ourBall != null)
 		{
-			float num = ai.controller.mother.teamManager.teams[ai.controller.enemyTeam].ourTeamProfile.GetAIValue("Intimidation") - ai.teamProfile.GetAIValue("Intimidation");
-			if (num < 0f)
+			float intimidationGap = ai.controller.mother.teamManager.teams[ai.controller.enemyTeam].ourTeamProfile.GetAIValue("Intimidation") - ai.teamProfile.GetAIValue("Intimidation");
+			if (intimidationGap < 0f)
 			{
-				num = 0f;
+				intimidationGap = 0f;
 			}
-			ai.nextPositionUpdate = num;
+			ai.nextPositionUpdate = intimidationGap;
 			ai.SwitchState(new DribbleTowardsGoal(0f), true);
 		}
 		else if (ai.controller.mother.ball.ourOwner != null && ai.controller.mother.ball.ourOwner.ourTeam != ai.controller.ourTeam)
