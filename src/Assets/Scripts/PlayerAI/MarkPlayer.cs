@@ -8,9 +8,9 @@ public class MarkPlayer : AIState
 
 	private float furthestMarkDist = 0.65f;
 
-	public MarkPlayer(ObjectController oc)
+	public MarkPlayer(ObjectController target)
 	{
-		this.markTarget = oc;
+		this.markTarget = target;
 	}
 
 	public override void OnEnter(ObjectAI ai)

@@ -36,15 +36,15 @@ public class OffsideResponse : AIState
 	{
 		if (!this.moving)
 		{
-			Vector3 position = ai.controller.mother.pitchManager.CentrePoint.position;
+			Vector3 centre = ai.controller.mother.pitchManager.CentrePoint.position;
 			Vector3 desiredPosition = new Vector3(0f, 0f, ai.controller.ourTransform.position.z + UnityEngine.Random.Range(-this.yDrift, this.yDrift));
 			if (this.safeSide < 0)
 			{
-				desiredPosition.x = position.x - UnityEngine.Random.Range(1f, this.xRange);
+				desiredPosition.x = centre.x - UnityEngine.Random.Range(1f, this.xRange);
 			}
 			else
 			{
-				desiredPosition.x = position.x + UnityEngine.Random.Range(1f, this.xRange);
+				desiredPosition.x = centre.x + UnityEngine.Random.Range(1f, this.xRange);
 			}
 			ai.desiredPosition = desiredPosition;
 			this.moving = true;
