@@ -46,7 +46,7 @@ public class BlockAttackers : AIState {
 					nextZ = Random.Range(ai.opponentGoal.ourTransform.position.z, ai.controller.mother.pitchManager.CentrePoint.position.z);
 				}
 
-				ai.desiredPosition = Vector3.Lerp(new Vector3(opponent.ourTransform.position.x, 0f, nextZ), ((Component)ai.ourGoal).transform.position + new Vector3(Random.Range(-15f, 15f), 0f, 0f), Random.Range(nearestBlockPoint, furthestBlockPoint));
+				ai.desiredPosition = Vector3.Lerp(new Vector3(opponent.ourTransform.position.x, 0f, nextZ), ai.ourGoal.transform.position + new Vector3(Random.Range(-15f, 15f), 0f, 0f), Random.Range(nearestBlockPoint, furthestBlockPoint));
 				ai.nextPositionUpdate = Random.Range(2f, 4f) * ai.teamProfile.BlockerResponse + 0.2f;
 
 			}
