@@ -314,14 +314,14 @@ public class TeamCoach : MonoBehaviour {
 				// Check whether there is an enemy within the sphere which implies that the center line is unsafe
 				var hit = Physics.SphereCastAll(sweepCentre, SweepDiameter, sweepCentre - ball.ourTransform.position, Mathf.Infinity, oppLayer);
 				foreach (var p in hit) {
-					Collider point = p.collider;
-					if (point == null) {
+					Collider hitCollider = p.collider;
+					if (hitCollider == null) {
 						continue;
 					}
-					if (point.gameObject.GetComponent<ObjectController>() == null) {
+					if (hitCollider.gameObject.GetComponent<ObjectController>() == null) {
 						continue;
 					}
-					if (point.gameObject.GetComponent<ObjectController>().ourTeam != enemyGoal.ourTeam) {
+					if (hitCollider.gameObject.GetComponent<ObjectController>().ourTeam != enemyGoal.ourTeam) {
 						continue;
 					}
 					safety = false;
@@ -334,14 +334,14 @@ public class TeamCoach : MonoBehaviour {
 				var hit2 = Physics.SphereCastAll(sweepCentre, SweepDiameter, sweepCentre - enemyGoal.ourTransform.position, Mathf.Infinity, oppLayer);
 				bool goodness = true;
 				foreach (var p in hit2) {
-					Collider point = p.collider;
-					if (point == null) {
+					Collider hitCollider = p.collider;
+					if (hitCollider == null) {
 						continue;
 					}
-					if (point.gameObject.GetComponent<ObjectController>() == null) {
+					if (hitCollider.gameObject.GetComponent<ObjectController>() == null) {
 						continue;
 					}
-					if (point.gameObject.GetComponent<ObjectController>().ourTeam != enemyGoal.ourTeam) {
+					if (hitCollider.gameObject.GetComponent<ObjectController>().ourTeam != enemyGoal.ourTeam) {
 						continue;
 					}
 					goodness = false;
