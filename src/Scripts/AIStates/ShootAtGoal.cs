@@ -31,7 +31,7 @@ public class ShootAtGoal : AIState {
 
 	override public void OnUpdate(ObjectAI ai){
 
-		RaycastHit int512;
+		RaycastHit hit;
 
 		int notIgnoreRaycast = 512 | (1 << 13);
 
@@ -52,13 +52,13 @@ public class ShootAtGoal : AIState {
 		Vector3 target = leftPoint;
 
 		List<Vector3> possibleShots = new List<Vector3>();
-		int numberOfShotsAttempts = (int)((float)10 * Maths.GetFloatAsBetween(ai.teamProfile.Aggression,0f,1f,0.5f,1.5f)
+		int numberOfShotsAttempts = (int)(10f * Maths.GetFloatAsBetween(ai.teamProfile.Aggression,0f,1f,0.5f,1.5f)
 		                                  * Maths.GetFloatAsBetween(ai.controller.mother.teamManager.teams[ai.controller.enemyTeam].ourTeamProfile.GetAIValue("Intimidation"),0f,1f,1f,0.5f));
 		for(float i = leftPoint.x; i < rightPoint.x; i += (goalWidth/numberOfShotsAttempts)){
 			target.x = i;
 			Vector3 raycastDir = target - ai.controller.ourTransform.position;
-			Physics.SphereCast(ai.controller.ourTransform.position,3f,raycastDir,out int512,raycastDir.magnitude,notIgnoreRaycast);
-			if(int512.collider != null && IsTheirGoal(int512.collider.gameObject,ai)){
+			Physics.SphereCast(ai.controller.ourTransform.position,3f,raycastDir,out hit,raycastDir.magnitude,notIgnoreRaycast);
+			if(hit.collider != null && IsTheirGoal(hit.collider.gameObject,ai)){
 				shotPossible = true;
 				possibleShots.Add(target);
 			}
@@ -71,8 +71,8 @@ public class ShootAtGoal : AIState {
 			Debug.DrawLine(ai.controller.ourTransform.position,bestShot,Color.white,10f);
 			
 			Vector3 moveDir = bestShot - ai.controller.ourTransform.position;
-			float minKickStrength = ai.controller.ballManager.maxKickStrength;
-			ai.controller.ballManager.DoKick(new Vector2(moveDir.x,moveDir.z),minKickStrength,minKickStrength/3f,true,true);
+			float kickStrength = ai.controller.ballManager.maxKickStrength;
+			ai.controller.ballManager.DoKick(new Vector2(moveDir.x,moveDir.z),kickStrength,kickStrength/3f,true,true);
 			ai.controller.mother.teamManager.teams[ai.controller.ourTeam].BigKicks++;
 			ObserveAll(ai);
 
@@ -96,12 +96,12 @@ public class ShootAtGoal : AIState {
 				}
 				//aggressive - worse teamplay
 				//Take a shot anyway
-				Vector3 moveDir = leftPoint;
-				moveDir.x += Random.Range(0f,(rightPoint.x-leftPoint.x));
-				Debug.Log("Taking the shot anyway, shooting at " + moveDir.x + "," + moveDir.z);
-				Vector3 moveDirection = moveDir - ai.controller.ourTransform.position;
-				float minKickStrength = ai.controller.ballManager.maxKickStrength;
-				ai.controller.ballManager.DoKick(new Vector2(moveDirection.x,moveDirection.z),minKickStrength,minKickStrength/3f,false,true);
+				Vector3 shotTarget = leftPoint;
+				shotTarget.x += Random.Range(0f,(rightPoint.x-leftPoint.x));
+				Debug.Log("Taking the shot anyway, shooting at " + shotTarget.x + "," + shotTarget.z);
+				Vector3 moveDirection = shotTarget - ai.controller.ourTransform.position;
+				float kickStrength = ai.controller.ballManager.maxKickStrength;
+				ai.controller.ballManager.DoKick(new Vector2(moveDirection.x,moveDirection.z),kickStrength,kickStrength/3f,false,true);
 				ObserveAll(ai);
 			}
 		}
