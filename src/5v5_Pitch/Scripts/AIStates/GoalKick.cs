@@ -25,16 +25,16 @@ public class GoalKick : AIState {
 		if(crowded){
 			ai.desiredPosition = ai.ourGoal.transform.parent.Find("GoalPosts/PenaltySpot").position;
 		} else {
-			float multz = 4f;
-			float multz2 = 6f;
+			float nearOffset = 4f;
+			float farOffset = 6f;
 			//do it standard
 			Vector3 goalPos = ai.ourGoal.ourTransform.position;
 			if(goalPos.z > ai.controller.ourTransform.position.z){
-				multz *= -1;
-				multz2 *= -1;
+				nearOffset *= -1;
+				farOffset *= -1;
 			}
 
-			ai.desiredPosition = ai.controller.ourTransform.position + new Vector3(Random.Range(-3f,3f),0f,Random.Range(multz,multz2));
+			ai.desiredPosition = ai.controller.ourTransform.position + new Vector3(Random.Range(-3f,3f),0f,Random.Range(nearOffset,farOffset));
 		}
 	}
 
@@ -111,13 +111,13 @@ public class GoalKick : AIState {
 	private bool isDownfield(ObjectAI ai, ObjectController c){
 		Vector3 myPos = ai.controller.ourTransform.position;
 		Vector3 goalPos = ai.controller.ourGoal.ourTransform.position;
-		Vector3 oC = c.ourTransform.position;
+		Vector3 otherPos = c.ourTransform.position;
 
-		if(goalPos.z > myPos.z && oC.z > myPos.z){
+		if(goalPos.z > myPos.z && otherPos.z > myPos.z){
 			return false;
 		}
 
-		if(goalPos.z < myPos.z && oC.z < myPos.z){
+		if(goalPos.z < myPos.z && otherPos.z < myPos.z){
 			return false;
 		}
 
