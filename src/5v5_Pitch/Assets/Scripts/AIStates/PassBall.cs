@@ -99,13 +99,13 @@ public class PassBall : AIState {
 					continue;
 				}
 
-				RaycastHit shotRaycast;
+				RaycastHit passHit;
 				int notIgnoreRaycast = 512;
 				Physics.SphereCast(ai.controller.ourTransform.position,4f,
 				                   c.ourTransform.position - ai.controller.ourTransform.position,
-				                   out shotRaycast, maxPassDistance, notIgnoreRaycast);
+				                   out passHit, maxPassDistance, notIgnoreRaycast);
 
-				if(shotRaycast.collider != null && shotRaycast.collider.gameObject == c.gameObject){
+				if(passHit.collider != null && passHit.collider.gameObject == c.gameObject){
 					validTeammates.Add(c);
 				}
 			}
@@ -137,23 +137,23 @@ public class PassBall : AIState {
 			ObjectController mostOpen = null;
 			float bestClearnessRating = 0f;
 
-			foreach(ObjectController vT in validTeammates){
-				if((goalNorth && vT.ourTransform.position.z > ai.controller.ourTransform.position.z)
-				   || (!goalNorth && vT.ourTransform.position.z < ai.controller.ourTransform.position.z)){
+			foreach(ObjectController teamMate in validTeammates){
+				if((goalNorth && teamMate.ourTransform.position.z > ai.controller.ourTransform.position.z)
+				   || (!goalNorth && teamMate.ourTransform.position.z < ai.controller.ourTransform.position.z)){
 					
-					if(vT.aiControl.ClearnessRating > bestClearnessRating){
-						bestClearnessRating = vT.aiControl.ClearnessRating;
-						passTo = vT;
+					if(teamMate.aiControl.ClearnessRating > bestClearnessRating){
+						bestClearnessRating = teamMate.aiControl.ClearnessRating;
+						passTo = teamMate;
 						mostOpen = null;
 					}
 				}
 
-				if((goalNorth && vT.ourTransform.position.z <= ai.controller.ourTransform.position.z)
-				   || (!goalNorth && vT.ourTransform.position.z >= ai.controller.ourTransform.position.z)){
+				if((goalNorth && teamMate.ourTransform.position.z <= ai.controller.ourTransform.position.z)
+				   || (!goalNorth && teamMate.ourTransform.position.z >= ai.controller.ourTransform.position.z)){
 
-					if(vT.aiControl.ClearnessRating > bestClearnessRating){
-						bestClearnessRating = vT.aiControl.ClearnessRating;
-						mostOpen = vT;
+					if(teamMate.aiControl.ClearnessRating > bestClearnessRating){
+						bestClearnessRating = teamMate.aiControl.ClearnessRating;
+						mostOpen = teamMate;
 					}
 				}
 			}
@@ -196,20 +196,20 @@ public class PassBall : AIState {
 				ai.controller.mother.teamManager.teams[ai.controller.ourTeam].BigKicks++;
 			}
 
-			float passDelayp = ai.teamProfile.GetAIValue("StandingPassDelay");
-			passTo.aiControl.SetDesiredPosition(passTo.ourTransform.position, passDelayp,passDelayp*Random.Range(1.4f,1.8f));
+			float passDelay = ai.teamProfile.GetAIValue("StandingPassDelay");
+			passTo.aiControl.SetDesiredPosition(passTo.ourTransform.position, passDelay,passDelay*Random.Range(1.4f,1.8f));
 
 			passTo.aiControl.SuggestState(new ReceiveBall(passTo.ourTransform.position),true); //set on ball
 
 			//let's make sure we're going after it so that we don't run in place for 10 seconds if the receiver messes up.
-			foreach(ObjectController o in ai.controller.theTeamManager.teams[ai.controller.enemyTeam].players){
-				o.aiControl.SuggestState(new ScrambleForBall(o.aiControl.teamProfile.GetAIValue("BallInterceptionDelay")),true);
+			foreach(ObjectController enemy in ai.controller.theTeamManager.teams[ai.controller.enemyTeam].players){
+				enemy.aiControl.SuggestState(new ScrambleForBall(enemy.aiControl.teamProfile.GetAIValue("BallInterceptionDelay")),true);
 			}
 
 			if(!ai.controller.mother.ball.GetIsOwned()){ //if the ball is loose (the pass was cut off or something), scramble for it.
-				passDelayp = ai.teamProfile.GetAIValue("StandingPassDelay");
-				passTo.aiControl.SetDesiredPosition(passTo.ourTransform.position, passDelayp,passDelayp*Random.Range(1.4f,1.8f));
-				passTo.aiControl.nextPositionUpdate = passDelayp;
+				passDelay = ai.teamProfile.GetAIValue("StandingPassDelay");
+				passTo.aiControl.SetDesiredPosition(passTo.ourTransform.position, passDelay,passDelay*Random.Range(1.4f,1.8f));
+				passTo.aiControl.nextPositionUpdate = passDelay;
 
 				ai.SwitchState(new ScrambleForBall(),false);
 			}
