@@ -84,15 +84,15 @@ public class AttackStriker : AIState
         if (ai.controller.mother.ball.GetIsOwned() && ai.controller.mother.ball.ourOwner.ourTeam != ai.controller.ourTeam)
         { // Foe has ball
             ObjectController foe = ai.controller.mother.ball.ourOwner;
-            Ball b = foe.mother.ball;
+            Ball ball = foe.mother.ball;
 
-            Vector3 foeProjected = b.ourTransform.position + (foe.ourRigidbody.velocity * 2);
+            Vector3 foeProjected = ball.ourTransform.position + (foe.ourRigidbody.velocity * 2);
 
-            if ( (TackleCooldown() == false) && HasTackleAngle(ai.controller.ourTransform.position, b, 80) )
+            if ( (TackleCooldown() == false) && HasTackleAngle(ai.controller.ourTransform.position, ball, 80) )
             { // We could tackle
-                if (Vector3.Distance(ai.controller.ourTransform.position, b.ourTransform.position) > distanceForTackle && VerifyPosition(foeProjected, ai) == true)
+                if (Vector3.Distance(ai.controller.ourTransform.position, ball.ourTransform.position) > distanceForTackle && VerifyPosition(foeProjected, ai) == true)
                 { // We are far away     &&      Its a valid movement option
-                    ai.desiredPosition = b.ourTransform.position + (foe.ourRigidbody.velocity * Time.deltaTime);
+                    ai.desiredPosition = ball.ourTransform.position + (foe.ourRigidbody.velocity * Time.deltaTime);
                     ai.nextPositionUpdate = 0.3f;
                 }
                 else
@@ -102,7 +102,7 @@ public class AttackStriker : AIState
 
                         int layerMask = (1 << 9); // 9 is player layer
                         RaycastHit hit;
-                        if (!Physics.Linecast(ai.controller.ourTransform.position, b.ourTransform.position, out hit, layerMask))
+                        if (!Physics.Linecast(ai.controller.ourTransform.position, ball.ourTransform.position, out hit, layerMask))
                         {// No players in the way
                     ai.controller.tackleController.AIChargeTackle();
                     SetTackleCooldown();
