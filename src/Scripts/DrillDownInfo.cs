@@ -41,7 +41,7 @@ public class DrillDownInfo : MonoBehaviour {
     }
 
     string GetDrillDownInfo(KMTeamAttribute a,TeamProfile t) {
-        string t0 = string.Empty;
+        string info = string.Empty;
         switch (a) {
             case KMTeamAttribute.TeamSkill:
                 return "<b>Teamplay:</b> " + GetPercentage(t.Teamplay) +
@@ -75,15 +75,14 @@ public class DrillDownInfo : MonoBehaviour {
             default:
                 break;
         }
-        return t0;
+        return info;
     }
 
     string GetPercentage(float val) {
-        float temp = Maths.GetFloatAsBetween(val, 0, 1, 0, 100);
-        if(temp > 100) {
-            temp=100;
+        float percentage = Maths.GetFloatAsBetween(val, 0, 1, 0, 100);
+        if(percentage > 100) {
+            percentage=100;
         }
-        int temp2 = (int)temp;
-        return "[" + temp2 + "/ 100]";
+        return "[" + (int)percentage + "/ 100]";
     }
 }
