@@ -556,8 +556,7 @@ public class TrainingManager : MonoBehaviour
       DoText("<u>DASHING:</u>\nOne of the most important parts of football is getting yourself out of a pickle. If you have the ball, your KICKMEN will be able to DASH left or right.\nYour kickman can only use this special power-up ONCE, but don't worry it resets if he loses posession of the ball.\nSo it's best to save it for special last-minute dives away from enemy men.\nLET'S GIVE IT A GO! When you have the ball, use " + InputManager.I.GetFriendlyInputString("DashLeft") + " or " + InputManager.I.GetFriendlyInputString("DashRight") + " to DASH");
       yield return new WaitForSeconds(0.5f * quickness);
 
-      TextMeshProUGUI f = factListText;
-      f.text += "\n[" + InputManager.I.GetFriendlyInputString("DashLeft") + " / " + InputManager.I.GetFriendlyInputString("DashRight") + "] - Dash";
+      factListText.text += "\n[" + InputManager.I.GetFriendlyInputString("DashLeft") + " / " + InputManager.I.GetFriendlyInputString("DashRight") + "] - Dash";
 
       thePlayer.objectDash.canDash = true;
       while (thePlayer.GetObjectState() != ObjectState.Dashing)
