@@ -51,18 +51,18 @@ public class TrainingMenu : MonoBehaviour {
     // Update is called once per frame
     void Update()
     {
-        foreach(Image i in scrawlImages) {
-            if (i.fillAmount > 0) {
-                i.fillAmount = Mathf.Lerp(i.fillAmount, 1, 0.05f);
+        foreach(Image image in scrawlImages) {
+            if (image.fillAmount > 0) {
+                image.fillAmount = Mathf.Lerp(image.fillAmount, 1, 0.05f);
             }
         }
     }
 
     public void GoTraining() {
-        TeamProfile t0 = teamGenerator.GenerateByFloat(0);
-        team0.GetValuesFrom(t0);
-        t0 = teamGenerator.GenerateByFloat(0);
-        team1.GetValuesFrom(t0);
+        TeamProfile generatedProfile = teamGenerator.GenerateByFloat(0);
+        team0.GetValuesFrom(generatedProfile);
+        generatedProfile = teamGenerator.GenerateByFloat(0);
+        team1.GetValuesFrom(generatedProfile);
 
         mother.teamManager.teams[0].ourTeamProfile = new TeamProfile();
         mother.teamManager.teams[1].ourTeamProfile = new TeamProfile();
