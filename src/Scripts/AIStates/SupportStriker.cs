@@ -214,17 +214,17 @@ public class SupportStriker : AIState {
 
 		//raycast to the ball - and make sure it's clear to the ball
 		//- meaning don't cross if there's defenders in the way
-		RaycastHit plrBall;
+		RaycastHit ballHit;
 		//we're off the ball, raycast to see if it's possible
 		int notIgnoreRaycast = 512;
 		Physics.SphereCast(ourPos, 3f, 
 		                   ball - ourPos, 
-		                   out plrBall, 
+		                   out ballHit, 
 		                   maxPassDistance, 
 		                   notIgnoreRaycast);
-		if(plrBall.collider != null){			
-			if(plrBall.collider.gameObject != ai.controller.gameObject 
-			   && plrBall.collider.gameObject != ai.controller.mother.ball.ourOwner.gameObject){
+		if(ballHit.collider != null){			
+			if(ballHit.collider.gameObject != ai.controller.gameObject 
+			   && ballHit.collider.gameObject != ai.controller.mother.ball.ourOwner.gameObject){
 				return false;
 			}
 		}
