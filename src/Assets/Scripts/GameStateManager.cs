@@ -134,7 +134,7 @@ public class GameStateManager : MonoBehaviour {
         yield return new WaitForSeconds(1f);
         mother.EndCinematicFocus();
         teamManager.SetMiddleStrikerAsControlled();
-        teamManager.currentControlledPlayer = teamManager.teams[0].strikers[(int)(teamManager.teams[0].strikers.Count / 2)];
+        teamManager.currentControlledPlayer = teamManager.teams[0].strikers[teamManager.teams[0].strikers.Count / 2];
         kickOffUI.DoKickOff();
         mother.camStateMgr.DisplayElement("KickOff", 4);
         yield return new WaitForSeconds(4f);
@@ -153,13 +153,13 @@ public class GameStateManager : MonoBehaviour {
         }
     }
 
-    void EveryoneLookAt(Vector3 v) {
+    void EveryoneLookAt(Vector3 target) {
         foreach (Team t in teamManager.teams) {
             foreach (ObjectController player in t.players) {
-                player.LookAt(v);
+                player.LookAt(target);
             }
         }
-        teamManager.theRef.LookAt(v);
+        teamManager.theRef.LookAt(target);
     }
 
     // Update is called once per frame
@@ -556,8 +556,8 @@ public class GameStateManager : MonoBehaviour {
 
             RedCardCanvasGroup.alpha = 1;
             string type = mostRecentPenaltyOffender.ourPlayerType.ToString().ToUpper() + "S";
-            string teamName = mostRecentPenaltyOffender.ourTeam == mother.teamManager.playerTeam ? "YOUR " : "THEIR ";
-            RedCardInfoText.text = "ONE OF " + teamName + type + " HAS BEEN\nORDERED OUT OF THE ARENA";
+            string whoseTeam = mostRecentPenaltyOffender.ourTeam == mother.teamManager.playerTeam ? "YOUR " : "THEIR ";
+            RedCardInfoText.text = "ONE OF " + whoseTeam + type + " HAS BEEN\nORDERED OUT OF THE ARENA";
             mother.camStateMgr.DisplayElement("RED CARD", 4);
             mostRecentPenaltyOffender.gameObject.layer = 12;
             mother.teamManager.RedCardPlayer(mostRecentPenaltyOffender);
