@@ -91,13 +91,13 @@ public class FinalScorecard : MonoBehaviour {
     }
 
     void SaveOutData(int data, string saveName) {
-        int lifetimeGoal = 0;
+        int lifetimeTotal = 0;
         string totalsPath = "TeamProfiles.txt?tag=" + saveName;
         if (ES2.Exists(totalsPath)) {
-            lifetimeGoal = ES2.Load<int>(totalsPath);
+            lifetimeTotal = ES2.Load<int>(totalsPath);
         }
-        lifetimeGoal += data;
-        ES2.Save<int>(lifetimeGoal, totalsPath);
+        lifetimeTotal += data;
+        ES2.Save<int>(lifetimeTotal, totalsPath);
     }
 
     // Update is called once per frame
@@ -123,8 +123,7 @@ public class FinalScorecard : MonoBehaviour {
         }
         if (Possession1 + Possession2 != 0) {
             leftSliders[4].SetTo((float)Possession1 / (float)(Possession1 + Possession2), Possession1.ToString()+"%");
-            int p2 = 100 - Possession1;
-            rightSliders[4].SetTo((float)Possession2 / (float)(Possession1 + Possession2), p2.ToString() + "%");
+            rightSliders[4].SetTo((float)Possession2 / (float)(Possession1 + Possession2), (100 - Possession1).ToString() + "%");
         }
         if (Tackles1 + Tackles2 != 0) {
             leftSliders[5].SetTo((float)Tackles1 / (float)(Tackles1 + Tackles2), Tackles1.ToString());
