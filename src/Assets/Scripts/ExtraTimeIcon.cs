@@ -39,8 +39,8 @@ public class ExtraTimeIcon: MonoBehaviour {
 
         if (other.gameObject.layer == LayerMask.NameToLayer("Player")) {
             // are we playing?
-            ObjectController OC = other.GetComponent<ObjectController>();
-            if (OC != null && OC.UnderInputControl) {
+            ObjectController player = other.GetComponent<ObjectController>();
+            if (player != null && player.UnderInputControl) {
                 isActive = false;
                 ourMgr.DeclareCollected(this);
                 //play the spine collect

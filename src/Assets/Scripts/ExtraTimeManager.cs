@@ -33,9 +33,9 @@ using UnityEngine; using System.Collections; using System.Collections.Generic; p
             float distIntoPitch = (mother.pitchManager.PitchDiameter / 2) - 10;
             Vector3 spawnHere = mother.pitchManager.CentrePoint.position + new Vector3(Random.Range(-distIntoPitch, distIntoPitch), 0f, Random.Range(-distIntoPitch, distIntoPitch));
             if (Vector3.Distance(mother.pitchManager.CentrePoint.position, spawnHere) < (mother.pitchManager.PitchDiameter / 2 - 10)) {
-                ExtraTimeIcon i = Object.Instantiate(extraTimePrefab, spawnHere, Quaternion.identity) as ExtraTimeIcon;
-                i.Setup(this);
-                ouricons.Add(i);
+                ExtraTimeIcon icon = Object.Instantiate(extraTimePrefab, spawnHere, Quaternion.identity);
+                icon.Setup(this);
+                ouricons.Add(icon);
             }
         }
         if (ouricons.Count >= iconsToSpawn && !spawnedIcons) {
@@ -46,8 +46,8 @@ using UnityEngine; using System.Collections; using System.Collections.Generic; p
 
     public EMOpenCloseMotion openClose;
 
-    public void DeclareCollected(ExtraTimeIcon i) {
-        if (ouricons.Contains(i)) { ouricons.Remove(i); }
+    public void DeclareCollected(ExtraTimeIcon icon) {
+        if (ouricons.Contains(icon)) { ouricons.Remove(icon); }
     }
 
 }
