@@ -32,16 +32,16 @@ public class FadeManager : MonoBehaviour
         }
     }
 
-    public void StartFade(float t)
+    public void StartFade(float speed)
     {
-        fadeSpeed = t;
+        fadeSpeed = speed;
         desiredAlpha = 1f;
         inFade = true;
     }
 
-    public void EndFade(float t)
+    public void EndFade(float speed)
     {
-        fadeSpeed = t;
+        fadeSpeed = speed;
         desiredAlpha = 0f;
     }
 
