@@ -12,9 +12,9 @@ public class BulletTimeManager : MonoBehaviour {
 	float beatLeft;
 	bool heldBack;
 
-	public void StartBulletTime (float s, string why) {
+	public void StartBulletTime (float newScale, string why) {
 		reason = why;
-		scale = s;
+		scale = newScale;
 		Apply ();
 	}
 

@@ -9,7 +9,7 @@ public class PauseManager : MonoBehaviour {
     public CanvasGroup quitSure;
     public CanvasGroup returnButton;
 
-    float prevTS = 1f;
+    float timeScaleBeforePause = 1f;
 
 	// Use this for initialization
 	void Start () {
@@ -38,7 +38,7 @@ public class PauseManager : MonoBehaviour {
     void TogglePause() {
 
         if (Time.timeScale == 0f) {
-            Time.timeScale = prevTS;
+            Time.timeScale = timeScaleBeforePause;
             isPaused = false;
             AudioController.UnpauseCategory("Crowds", 2f);
             AudioController.UnpauseCategory("Weather", 2f);
@@ -50,7 +50,7 @@ public class PauseManager : MonoBehaviour {
             returnButton.interactable = false;
             returnButton.blocksRaycasts = false;
         } else {
-            prevTS = Time.timeScale;
+            timeScaleBeforePause = Time.timeScale;
             Time.timeScale = 0f;
             isPaused = true;
             AudioController.PauseCategory("Crowds", 5f);
