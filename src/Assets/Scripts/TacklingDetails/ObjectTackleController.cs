@@ -198,8 +198,7 @@ public class ObjectTackleController : MonoBehaviour {
                             if (!b.GetIsOwned() && b.IsCollectible)
                             {
                                 var dir = controller.ourTransform.position - b.ourTransform.position;
-                                var n = dir.normalized;
-                                Vector3 dash = -n * controller.ourRigidbody.velocity.magnitude;
+                                Vector3 dash = -dir.normalized * controller.ourRigidbody.velocity.magnitude;
                                 b.Kick(new Vector2(dash.x, dash.z), 0f, b.ourTransform.position, false);
 
                                 controller.mother.XPmgr.AddXP(controller, 30, b.ourTransform.position);
@@ -313,9 +312,9 @@ public class ObjectTackleController : MonoBehaviour {
             predictiveClosingVec = controller.mother.ball.ourOwner.ourRigidbody.velocity.normalized * 3f;
         }
         
-        Vector2 v = controller.aiControl.GetMoveVector(controller.ourTransform.position, controller.mother.ball.ourTransform.position + predictiveClosingVec);
+        Vector2 tackleDir = controller.aiControl.GetMoveVector(controller.ourTransform.position, controller.mother.ball.ourTransform.position + predictiveClosingVec);
         TackleStrength = maxTackleStrength / UnityEngine.Random.Range(1.5f, 2f);
-        DoChargedTackleAtVector(v, TackleStrength);
+        DoChargedTackleAtVector(tackleDir, TackleStrength);
     }
 
     public void ChargeTackle()
@@ -352,17 +351,14 @@ public class ObjectTackleController : MonoBehaviour {
         if (InputManager.I.usingMouseControls)
         {
 
-            float v = InputManager.I.GetMouseHorizontalValue();
-            if (v != 0)
+            float mouseX = InputManager.I.GetMouseHorizontalValue();
+            if (mouseX != 0)
             {
-                Vector2 mAngle = new Vector2(v, 0f);
-
-                Vector2 vNorm = mAngle.normalized;
-                controller.mouseLook.Move(vNorm.x, 0f);
+                controller.mouseLook.Move(new Vector2(mouseX, 0f).normalized.x, 0f);
             }
 
-            Vector2 c = new Vector2(controller.mouseLook.nubbin.position.x, controller.mouseLook.nubbin.position.z);
-            angle = Maths.AngleBetweenVector2(new Vector2(controller.ourTransform.position.x, controller.ourTransform.position.z), c) - 90f;
+            Vector2 nubbinPos = new Vector2(controller.mouseLook.nubbin.position.x, controller.mouseLook.nubbin.position.z);
+            angle = Maths.AngleBetweenVector2(new Vector2(controller.ourTransform.position.x, controller.ourTransform.position.z), nubbinPos) - 90f;
         }
         
         controller.tackleBar.TrackingInfo.toTrack = controller.ourTransform;
@@ -402,16 +398,16 @@ public class ObjectTackleController : MonoBehaviour {
 
     public void DoChargedTackleAtVector(Vector2 v, float charge)
     {
-        float angle2 = Mathf.Atan2(v.x, v.y) * Mathf.Rad2Deg * -1;
+        float tackleAngle = Mathf.Atan2(v.x, v.y) * Mathf.Rad2Deg * -1;
         TackleStrength = charge;
-        DoChargedTackle(angle2);
+        DoChargedTackle(tackleAngle);
     }
     
     private void DoChargedTackle(float theAngle)
     {
-        Vector2 vel2 = (Vector2) (Quaternion.Euler(0, 0, theAngle) * Vector2.up) * TackleStrength;
+        Vector2 tackleVel = (Vector2) (Quaternion.Euler(0, 0, theAngle) * Vector2.up) * TackleStrength;
 
-        StartTackle(new Vector3(vel2.x, 0f, vel2.y));
+        StartTackle(new Vector3(tackleVel.x, 0f, tackleVel.y));
     }
 
     public void StartTackle(Vector3 dir)
