@@ -47,12 +47,12 @@ public class ObjectAI : MonoBehaviour {
 	void Start () {
         nextPositionUpdate = 0.0f;
         if (LabelCurrentState) {
-            ourLabel = GameObject.Instantiate(pfbLabel) as GameObject;
+            ourLabel = GameObject.Instantiate(pfbLabel);
             ourLabel.transform.parent = this.transform;
             ourLabel.transform.localPosition = new Vector3(2.0f,0.0f,0.0f);
             ourLabel.GetComponent<TextMesh>().text = currentStateName;
 
-            ourLog = GameObject.Instantiate(pfbLabel) as GameObject;
+            ourLog = GameObject.Instantiate(pfbLabel);
             ourLog.transform.parent = this.transform;
             ourLog.transform.localPosition = new Vector3(2.0f, 0.0f, -1f);
             ourLog.GetComponent<TextMesh>().text = log;
