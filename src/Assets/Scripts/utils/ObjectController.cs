@@ -310,43 +310,43 @@ public class ObjectController : MonoBehaviour {
                 Instantiate(BloodImpacts[Random.Range(0,BloodImpacts.Count)], other.gameObject.transform.position, Quaternion.Euler(new Vector3(-90, 0, 0)));
                     Instantiate(BloodPuddle, other.gameObject.transform.position, Quaternion.Euler(new Vector3(0, 0, 0)));
                 }
-            ObjectController o = other.gameObject.GetComponent<ObjectController>();
-            if(o != null) {
+            ObjectController tackled = other.gameObject.GetComponent<ObjectController>();
+            if(tackled != null) {
                 if (Time.timeScale != 1) { 
                     return;
                 }
-                if (o.ballManager.ourBall == null) {
-                        Vector3 dmg = ourRigidbody.velocity;
-                        Vector3 dmg2 = o.ourRigidbody.velocity;
+                if (tackled.ballManager.ourBall == null) {
+                        Vector3 ourImpact = ourRigidbody.velocity;
+                        Vector3 theirImpact = tackled.ourRigidbody.velocity;
 
-                        ourHealth.Damage(dmg);
-                        o.ourHealth.Damage(dmg2);
+                        ourHealth.Damage(ourImpact);
+                        tackled.ourHealth.Damage(theirImpact);
                 }
-                if (o.ourPlayerType == PlayerType.Goalie && o.ourTeam != ourTeam) {
-                    mother.gameStateMgr.DoPenalty(this, o, "Rule 14(f): 'GOLDKEEPERS are precious'");
+                if (tackled.ourPlayerType == PlayerType.Goalie && tackled.ourTeam != ourTeam) {
+                    mother.gameStateMgr.DoPenalty(this, tackled, "Rule 14(f): 'GOLDKEEPERS are precious'");
                     mother.teamManager.teams[ourTeam].Penalties += 1;
                     //Penalty on this player for hard tackling Goldkeeper
                     return;
                 }
                 
-                if (o.ballManager.ourBall == null && o.ourTeam != ourTeam) {
+                if (tackled.ballManager.ourBall == null && tackled.ourTeam != ourTeam) {
                     //Make sure this player has no ball, and they are not on our team
-                    float timerCondition = 5f;
-                    if(o.ballManager.hadBallTimer > 0f || Vector3.Distance(o.ourTransform.position, o.mother.ball.ourTransform.position) < timerCondition) {
+                    float nearBallDistance = 5f;
+                    if(tackled.ballManager.hadBallTimer > 0f || Vector3.Distance(tackled.ourTransform.position, tackled.mother.ball.ourTransform.position) < nearBallDistance) {
                         //If the other player has only just lost the ball ORIGINALLY, do no pen
-                        o.ourHealth.Damage(o.ourRigidbody.velocity);
-                        o.ourRigidbody.velocity = Vector3.zero;
+                        tackled.ourHealth.Damage(tackled.ourRigidbody.velocity);
+                        tackled.ourRigidbody.velocity = Vector3.zero;
                         return;
                     }
                     else {
-                        mother.gameStateMgr.DoPenalty(this, o, "Rule 47(c): 'Thou Shalt not Tackle a No-baller'");
+                        mother.gameStateMgr.DoPenalty(this, tackled, "Rule 47(c): 'Thou Shalt not Tackle a No-baller'");
                         mother.teamManager.teams[ourTeam].Penalties += 1;
                         return;
                     }
                     
                 }
                 
-                o.ourRigidbody.velocity = Vector3.zero;
+                tackled.ourRigidbody.velocity = Vector3.zero;
             }
         }
         SetObjectState(ObjectState.ImpotentTackling);
