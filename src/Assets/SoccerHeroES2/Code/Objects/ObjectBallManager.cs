@@ -99,9 +99,9 @@ public class ObjectBallManager : MonoBehaviour {
 		kickDir = controller.MoveVector;
 		if (InputManager.I.usingMouseControls)
 		{
-			Vector3 Off = controller.mouseLook.nubbin.position - controller.ourTransform.position;
-			Off.y = Off.z; Off.z = 0f;
-			kickDir = Off;
+			Vector3 toNubbin = controller.mouseLook.nubbin.position - controller.ourTransform.position;
+			toNubbin.y = toNubbin.z; toNubbin.z = 0f;
+			kickDir = toNubbin;
 		}
 		
 		if (controller.mother.inputManager.thisRewiredPlayer.GetButton("Kick") || inForcedKick)
@@ -152,7 +152,7 @@ public class ObjectBallManager : MonoBehaviour {
 		if (controller.mother.GetGameMode() == GameMode.PvP)
 		{
 			KickStrengthMeterDivider = Maths.GetFloatAsBetween(
-				(float)controller.aiControl.teamProfile.Accuracy,
+				controller.aiControl.teamProfile.Accuracy,
 				0f, 1f, 450f, 700f);
 		}
 		else
@@ -180,8 +180,7 @@ public class ObjectBallManager : MonoBehaviour {
 			float hor = InputManager.I.GetMouseHorizontalValue();
 			if (hor != 0)
 			{
-				Vector2 newval = new Vector2(hor, 0);
-				Vector2 norm = newval.normalized;
+				Vector2 norm = new Vector2(hor, 0).normalized;
 				controller.mouseLook.Move(norm.x, 0);
 			}
 			Vector3 p = controller.ourTransform.position;
@@ -237,9 +236,8 @@ public class ObjectBallManager : MonoBehaviour {
 		float ang = (Mathf.Atan2(kickVector.x, kickVector.y) * Mathf.Rad2Deg) * - 1f;
 		if (precise == false)
 		{
-			float Off = (360f * (strength / KickStrengthMeterDivider));
-			float R = UnityEngine.Random.Range (-Off, Off);
-			ang += R;
+			float spread = (360f * (strength / KickStrengthMeterDivider));
+			ang += UnityEngine.Random.Range (-spread, spread);
 			if (strength < minKickStrength)
 			{
 				strength = minKickStrength;
@@ -256,7 +254,7 @@ public class ObjectBallManager : MonoBehaviour {
 		{
 			Instantiate(passBallParticles, controller.ourTransform.position, Quaternion.identity);
 		}
-		Vector2 wildstep = (Quaternion.Euler (0f, 0f, ang) * Vector2.up) * strength;
+		Vector2 kickVelocity = (Quaternion.Euler (0f, 0f, ang) * Vector2.up) * strength;
 		
 		controller.mother.ShakeStop();
 		controller.mother.ShakeCam(0);
@@ -274,7 +272,7 @@ public class ObjectBallManager : MonoBehaviour {
 		{
 			height = maxYkickStrength;
 		}
-		ourBall.Kick(new Vector2(wildstep.x, wildstep.y), height, controller.ourTransform.position, tempPreventCollection);
+		ourBall.Kick(new Vector2(kickVelocity.x, kickVelocity.y), height, controller.ourTransform.position, tempPreventCollection);
 
 		controller.SetObjectState(ObjectState.Idle);
 		DisownBall ();
@@ -344,9 +342,9 @@ public class ObjectBallManager : MonoBehaviour {
 			controller.theTeamManager.teams[controller.ourTeam].ourTeamProfile;
 
 		foreach (Transform thisGuy in controller.ourFOV.FindVisibleTargets(
-			Maths.GetFloatAsBetween((float)theTeamProfile.Accuracy, 0f, 1f, 
+			Maths.GetFloatAsBetween(theTeamProfile.Accuracy, 0f, 1f, 
 			             PassRange * .7f, PassRange * 1.5f),
-			Maths.GetFloatAsBetween((float)theTeamProfile.Teamplay, 0f, 1f, 
+			Maths.GetFloatAsBetween(theTeamProfile.Teamplay, 0f, 1f, 
 			                        		   	PassLookAngle * .7f, PassLookAngle * 1.1f),
 			controller.Angle)
 		)
@@ -367,7 +365,7 @@ public class ObjectBallManager : MonoBehaviour {
 		if (fovTargetObjects.Count > 0)
 		{
 			float Distance = 1000000f;
-			ObjectController Rat = fovTargetObjects[UnityEngine.Random.Range 
+			ObjectController randomTeamMate = fovTargetObjects[UnityEngine.Random.Range 
 				                                         (0, fovTargetObjects.Count - 1)];
 			PassCandidate = null;
 			foreach (ObjectController oc in fovTargetObjects)
@@ -388,7 +386,7 @@ public class ObjectBallManager : MonoBehaviour {
 
 		List<ObjectController> Targets = new List<ObjectController>();
 		foreach (Collider col in controller.ourFOV.GetAllTargetsInRadius 
-		         (Maths.GetFloatAsBetween((float)theTeamProfile.Accuracy, 0f, 1f, 
+		         (Maths.GetFloatAsBetween(theTeamProfile.Accuracy, 0f, 1f, 
 		                                  PassRange * .7f, PassRange * 1.5f) / 3.0f, 
 		            	PassLookAngle, 
 		            	controller.Angle)
@@ -410,7 +408,7 @@ public class ObjectBallManager : MonoBehaviour {
 		if (Targets.Count > 0)
 		{
 			float Distance = 1000000f;
-			ObjectController Rat = Targets[UnityEngine.Random.Range(0, Targets.Count - 1)];
+			ObjectController randomTeamMate = Targets[UnityEngine.Random.Range(0, Targets.Count - 1)];
 			PassCandidate = null;
 			foreach (ObjectController pc in Targets)
 			{
