@@ -164,8 +164,8 @@ public class DribbleTowardsGoal : AIState
 
 		if (ai.teamProfile.UsesDash && Time.realtimeSinceStartup - timeReceivedBall > 1.0f)
 		{
-			float newCrit = 2.0f*numRays/3.0f;
-			if (viableDirs.Count <= newCrit && DashTowardsCentre(ai))
+			float dashViableDirLimit = 2.0f*numRays/3.0f;
+			if (viableDirs.Count <= dashViableDirLimit && DashTowardsCentre(ai))
 			{
 				ai.nextPositionUpdate = .5f;
 				return;
@@ -176,8 +176,7 @@ public class DribbleTowardsGoal : AIState
 		    ai.controller.mother.teamManager.currentControlledPlayer.tackleController.chargingTackle &&
 		    UnityEngine.Random.value < ai.teamProfile.GetAIValue("TackleFear"))
 		{
-			int rng = UnityEngine.Random.Range(0, 5);
-			switch(rng)
+			switch(UnityEngine.Random.Range(0, 5))
 			{
 				case 0: return;
 				case 1: ai.SwitchState(new PassBall(ai, false)); break;
