@@ -53,7 +53,7 @@ public class ScrambleForBall : AIState
 
 		if (ai.controller.mother.ball.GetIsOwned() == false)
 		{
-			int numbersInRange = 0;
+			int teamMatesNearer = 0;
 			float distance = Vector3.Distance(ai.controller.ourTransform.position, ai.controller.mother.ball.ourTransform.position);
 			foreach (ObjectController p in ai.controller.theTeamManager.teams[ai.controller.ourTeam].players)
 			{
@@ -76,9 +76,9 @@ public class ScrambleForBall : AIState
 				}
 
 				if (Vector3.Distance(p.ourTransform.position, ai.controller.mother.ball.ourTransform.position) < distance)
-					numbersInRange++;
+					teamMatesNearer++;
 			}
-			if (numbersInRange < 3 || ai.controller.isClosestToBall)
+			if (teamMatesNearer < 3 || ai.controller.isClosestToBall)
 			{
 				ai.desiredPosition = new Vector3(ai.controller.mother.ball.ourTransform.position.x, 
 				                                 0f, 
