@@ -179,15 +179,15 @@ public class Ball : MonoBehaviour
 		{
 			if (ourRigidbody.velocity.magnitude > 0)
 			{
-				Vector3 vec = new Vector3(ourRigidbody.velocity.x, 0, ourRigidbody.velocity.z);
+				Vector3 flatVelocity = new Vector3(ourRigidbody.velocity.x, 0, ourRigidbody.velocity.z);
 				
-				Vector3 dir = vec.normalized;
+				Vector3 dir = flatVelocity.normalized;
 				
 				float angle = Mathf.Atan2(dir.z, dir.x) * Mathf.Rad2Deg;
 				
 				ourBody.localRotation = Quaternion.Euler(new Vector3(90, 0, angle-90));
 
-				ourAnim.state.TimeScale = Maths.GetFloatAsBetween(vec.magnitude,0, 30, 0, 5);
+				ourAnim.state.TimeScale = Maths.GetFloatAsBetween(flatVelocity.magnitude,0, 30, 0, 5);
 			}
 		}
 
@@ -533,7 +533,7 @@ public class Ball : MonoBehaviour
 						AudioController.Play("BallBounce");
 					}
 					
-					ParticleSystem impact = (ParticleSystem)Instantiate(mother.skinMgr.ourSkinMode == SkinMode.Robot ? ballImpactDB : ballImpact, other.contacts[0].point, Quaternion.Euler(new Vector3(-90, 0, 0)));
+					ParticleSystem impact = Instantiate(mother.skinMgr.ourSkinMode == SkinMode.Robot ? ballImpactDB : ballImpact, other.contacts[0].point, Quaternion.Euler(new Vector3(-90, 0, 0)));
 					impact.startSpeed = Maths.GetFloatAsBetween(ourRigidbody.velocity.magnitude, 0, 20, 20, 50);
 					impact.Emit((int)Maths.GetFloatAsBetween(ourRigidbody.velocity.magnitude, 0, 20, 5, 12));
 	
@@ -551,7 +551,7 @@ public class Ball : MonoBehaviour
 
 		if (other.gameObject.name.StartsWith("PitchWalls"))
 		{
-			ParticleSystem sys = (ParticleSystem)Instantiate(WallImpact, other.contacts[0].point, Quaternion.LookRotation(other.contacts[0].normal));
+			ParticleSystem sys = Instantiate(WallImpact, other.contacts[0].point, Quaternion.LookRotation(other.contacts[0].normal));
 			AudioController.Play("BallHitWall");
 			
 			lastPassedTo = null;
