@@ -54,14 +54,14 @@ public class PitchManager : MonoBehaviour {
 		}
 
 		if (Random.value > 0.6f || mother.skinMgr.ourSkinMode == SkinMode.DeathBall) {
-			Color thecol = LineColours [Random.Range (0, LineColours.Count)];
+			Color lineColour = LineColours [Random.Range (0, LineColours.Count)];
 
 			foreach (tk2dBaseSprite s in LineSprites) {
-				s.color = thecol;
+				s.color = lineColour;
 			}
 
 			foreach (TMPro.TextMeshPro s in PitchNumbers) {
-				s.color = thecol;
+				s.color = lineColour;
 			}
 		}
 
@@ -96,8 +96,8 @@ public class PitchManager : MonoBehaviour {
 		case 0:
 			variant = Random.Range (1, 6);
 			ourSprite.SetSprite(NormalPitches, "MuddyBrown" + variant);
-			float yey = variant >= 4 ? 1 : 14;
-			ourSprite.scale = new Vector2 (yey, yey);
+			float tileScale = variant >= 4 ? 1 : 14;
+			ourSprite.scale = new Vector2 (tileScale, tileScale);
 			break;
 		case 1:
 			variant = Random.Range (1, 4);
@@ -202,15 +202,15 @@ public class PitchManager : MonoBehaviour {
         
 	}
 
-	void SetPitchMarkingsCol(List<Color> theList){
-		Color themColour = theList[Random.Range(0, theList.Count)];
+	void SetPitchMarkingsCol(List<Color> palette){
+		Color lineColour = palette[Random.Range(0, palette.Count)];
 
 		foreach (tk2dBaseSprite s in LineSprites) {
-			s.color = themColour;
+			s.color = lineColour;
 		}
 
 		foreach (TMPro.TextMeshPro s in PitchNumbers) {
-			s.color = themColour;
+			s.color = lineColour;
 		}
 
 
