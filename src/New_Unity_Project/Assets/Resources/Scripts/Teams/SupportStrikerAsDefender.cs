@@ -23,9 +23,9 @@ public class SupportStrikerAsDefender : AIState
 
         minBehind = -ai.controller.mother.pitchManager.PitchDiameter / 2;
 
-        Vector3 goalDirection = ai.opponentGoal.ourTransform.position;
+        Vector3 opponentGoalPos = ai.opponentGoal.ourTransform.position;
 
-        if (goalDirection.z < ai.controller.mother.pitchManager.CentrePoint.position.z)
+        if (opponentGoalPos.z < ai.controller.mother.pitchManager.CentrePoint.position.z)
         {
             movingDown = true;
         }
@@ -89,16 +89,16 @@ public class SupportStrikerAsDefender : AIState
                 if (hypothetical)
                     return;
 
-                ObjectController our = ai.controller.mother.ball.ourOwner;
+                ObjectController ballOwner = ai.controller.mother.ball.ourOwner;
 
-                if (Vector3.Distance(ai.controller.ourTransform.position, our.ourTransform.position) < minDistanceToBall)
+                if (Vector3.Distance(ai.controller.ourTransform.position, ballOwner.ourTransform.position) < minDistanceToBall)
                 {
                     ai.desiredPosition = ChooseRandomPosition(ai);
                     ai.nextPositionUpdate = Random.Range(1f, 2f) + (2f * Random.Range(0f, ai.teamProfile.Spread));
                     return;
                 }
 
-                if (!CanSeePlayerFrom(ai.controller.ourTransform.position, our))
+                if (!CanSeePlayerFrom(ai.controller.ourTransform.position, ballOwner))
                 {
                     ai.desiredPosition = ChooseRandomPosition(ai);
                     ai.nextPositionUpdate = (Random.Range(1f, 2f) + (2f * Random.Range(0f, ai.teamProfile.Spread)))
@@ -108,7 +108,7 @@ public class SupportStrikerAsDefender : AIState
 
                 if (!movingDown)
                 {
-                    float diff = ai.controller.ourTransform.position.z - our.ourTransform.position.z;
+                    float diff = ai.controller.ourTransform.position.z - ballOwner.ourTransform.position.z;
 
                     if (diff < (minBehind + 5) || diff > (maxAhead - 5))
                     {
@@ -117,7 +117,7 @@ public class SupportStrikerAsDefender : AIState
                 }
                 else
                 {
-                    float diff = our.ourTransform.position.z - ai.controller.ourTransform.position.z;
+                    float diff = ballOwner.ourTransform.position.z - ai.controller.ourTransform.position.z;
 
                     if (diff < (minBehind + 5) || diff > (maxAhead - 5))
                     {
@@ -144,9 +144,9 @@ public class SupportStrikerAsDefender : AIState
 
     public Vector3 ChooseRandomPosition(ObjectAI ai)
     {
-        ObjectController our = ai.controller.mother.ball.ourOwner;
+        ObjectController ballOwner = ai.controller.mother.ball.ourOwner;
 
-        float ourZ = our.ourTransform.position.z;
+        float ownerZ = ballOwner.ourTransform.position.z;
 
         Vector3 oldPos = ai.controller.ourTransform.position;
 
@@ -155,15 +155,15 @@ public class SupportStrikerAsDefender : AIState
         if (movingDown)
             newZ *= -1;
 
-        newZ += ourZ;
+        newZ += ownerZ;
 
         Vector3 newPos = new Vector3(oldPos.x + Random.Range(-maxLateralChange, maxLateralChange), oldPos.y, newZ);
 
         int emergency = 0;
 
         while (!PositionIsOnPitch(ai.controller.mother.pitchManager, newPos) ||
-                (emergency < 100 && Vector3.Distance(newPos, our.ourTransform.position) < minDistanceToBall) ||
-                !CanSeePlayerFrom(newPos, our) || !AreaIsClearOfPlayers(newPos, Maths.GetFloatAsBetween(ai.teamProfile.GetAIValue("TackleFear"), 0, 1, 6, 4)) ||
+                (emergency < 100 && Vector3.Distance(newPos, ballOwner.ourTransform.position) < minDistanceToBall) ||
+                !CanSeePlayerFrom(newPos, ballOwner) || !AreaIsClearOfPlayers(newPos, Maths.GetFloatAsBetween(ai.teamProfile.GetAIValue("TackleFear"), 0, 1, 6, 4)) ||
                 !PositionInOurHalf(newPos, ai))
         {
             newZ = Random.Range(minBehind, maxAhead);
@@ -171,7 +171,7 @@ public class SupportStrikerAsDefender : AIState
             if (movingDown)
                 newZ *= -1;
 
-            newZ += ourZ;
+            newZ += ownerZ;
 
             newPos = new Vector3(oldPos.x + Random.Range(-maxLateralChange, maxLateralChange), oldPos.y, newZ);
 
@@ -187,8 +187,8 @@ public class SupportStrikerAsDefender : AIState
 
     bool PositionInOurHalf(Vector3 pos, ObjectAI ai)
     {
-        Vector3 goalDirection = ai.ourGoal.ourTransform.position;
-        return (goalDirection.z < ai.controller.mother.pitchManager.CentrePoint.position.z) ==
+        Vector3 ourGoalPos = ai.ourGoal.ourTransform.position;
+        return (ourGoalPos.z < ai.controller.mother.pitchManager.CentrePoint.position.z) ==
                 (pos.z < ai.controller.mother.pitchManager.CentrePoint.position.z);
     }
 
