@@ -170,11 +170,11 @@ public class TeamGenerator : MonoBehaviour
             }
         }
 
-        int sLbefore = allTeamProfiles[teamsTotal - 1].currentPosInLeague;
-        allTeamProfiles[teamsTotal - 1] = GenerateTeamStats(sLbefore, teamsTotal, false);
+        int playerTeamPos = allTeamProfiles[teamsTotal - 1].currentPosInLeague;
+        allTeamProfiles[teamsTotal - 1] = GenerateTeamStats(playerTeamPos, teamsTotal, false);
 		GenerateBespokeTeam(allTeamProfiles[teamsTotal - 1], 0f);
 
-        allTeamProfiles[teamsTotal - 1].prevPosInLeague = allTeamProfiles[teamsTotal - 1].currentPosInLeague = sLbefore;
+        allTeamProfiles[teamsTotal - 1].prevPosInLeague = allTeamProfiles[teamsTotal - 1].currentPosInLeague = playerTeamPos;
         allTeamProfiles[teamsTotal - 1].TeamName = playerTeamName;
         allTeamProfiles[teamsTotal - 1].TinyTeamName = GenerateTinyName(playerTeamName);
         allTeamProfiles[teamsTotal - 1].isPlayerTeam = true;
@@ -184,8 +184,8 @@ public class TeamGenerator : MonoBehaviour
 
         for (int i = 0; i < theLeagues.mother.teamManager.playersPerTeam; i++)
         {
-            string previousName = playerNameGenerator.GenerateName();
-            allTeamProfiles[teamsTotal - 1].AllPlayerNames.Add(previousName);
+            string playerName = playerNameGenerator.GenerateName();
+            allTeamProfiles[teamsTotal - 1].AllPlayerNames.Add(playerName);
         }
 
         // override the stars name with saved? (this seems a bit pointless)
@@ -335,21 +335,21 @@ public class TeamGenerator : MonoBehaviour
         // set position
         profile.PlayerPosOffsets = new List<Vector3>();
 
-        int tamPpt = theLeagues.mother.teamManager.playersPerTeam;
+        int playersPerTeam = theLeagues.mother.teamManager.playersPerTeam;
 
 
         // make offsets based on number of players if in qucik play
         if (theLeagues.mother.GetGameMode() == GameMode.QuickPlay)
         {
-            tamPpt = (int)theLeagues.mother.qpMenu.TeamSize.value;
+            playersPerTeam = (int)theLeagues.mother.qpMenu.TeamSize.value;
         }
 
 
         // make line formation
-        for (int j = 0; j < tamPpt; j++)
+        for (int j = 0; j < playersPerTeam; j++)
         {
             Vector3 newPos = Vector3.zero;
-            int split = tamPpt/2;
+            int split = playersPerTeam/2;
             // first half of the team forms a line near the goal
             if (j < split)
             {
@@ -469,10 +469,10 @@ public class TeamGenerator : MonoBehaviour
     // gets one and then removes it from the list of remaining entries
     private string GenerateTeamName ()
     {
-        int r = UnityEngine.Random.Range(0, allPotentialTeamNames.Count);
+        int nameIndex = UnityEngine.Random.Range(0, allPotentialTeamNames.Count);
 
-        string _name = allPotentialTeamNames[r];
-        allPotentialTeamNames.RemoveAt(r);
+        string _name = allPotentialTeamNames[nameIndex];
+        allPotentialTeamNames.RemoveAt(nameIndex);
 
         return _name;
     }
