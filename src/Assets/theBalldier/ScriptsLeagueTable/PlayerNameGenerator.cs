@@ -8,7 +8,7 @@ using System;
 public class PlayerNameGenerator : MonoBehaviour {
 
 	public List<string> allPotentialNames;
-	private bool GeneratedNameList = false;
+	private bool nameListGenerated = false;
 
     private string[] patterns = new string[]
     {
@@ -64,20 +64,20 @@ public class PlayerNameGenerator : MonoBehaviour {
 
 	public string GenerateName()
 	{
-		if (GeneratedNameList == false)
+		if (nameListGenerated == false)
 		{
 			GenerateNameList();
-			GeneratedNameList = true;
+			nameListGenerated = true;
 		}
 
 		//RETURN NAME
 			//GRAB ONE AT RANDOM CURRENTLY :/
 
-		int randNumb = UnityEngine.Random.Range(0, allPotentialNames.Count);
-		string returnedString = allPotentialNames[randNumb];
+		int nameIndex = UnityEngine.Random.Range(0, allPotentialNames.Count);
+		string returnedString = allPotentialNames[nameIndex];
 
 		//SINCE ITS BEEN USED, KILL IT!
-		allPotentialNames.RemoveAt(randNumb);
+		allPotentialNames.RemoveAt(nameIndex);
 
 		return returnedString;
 	}
