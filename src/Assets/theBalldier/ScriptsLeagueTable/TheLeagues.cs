@@ -162,20 +162,20 @@ public class TheLeagues : MonoBehaviour {
 
         var waitTimer = 1f;
 
-        var theLeagues = Enum.GetValues(typeof(Leagues));
+        var leagues = Enum.GetValues(typeof(Leagues));
 
-        numberOfLeagues = theLeagues.Length;
+        numberOfLeagues = leagues.Length;
 
-        for (int i = theLeagues.Length - 1; i >= 0;  i--)
+        for (int i = leagues.Length - 1; i >= 0;  i--)
         {
-            LeagueSeparator l = Instantiate(leagueSeparator, transform.position, Quaternion.identity);
+            LeagueSeparator separator = Instantiate(leagueSeparator, transform.position, Quaternion.identity);
 
-            l.theText.text = "   > " + GetHumanReadableLeagueNames(theLeagues.GetValue(i).ToString());
+            separator.theText.text = "   > " + GetHumanReadableLeagueNames(leagues.GetValue(i).ToString());
 
-            l.transform.SetParent(theGrid.transform);
-            l.transform.localPosition = Vector3.zero;
-            l.transform.localRotation = Quaternion.Euler(0, 0, 0);
-            l.transform.localScale = Vector3.one;
+            separator.transform.SetParent(theGrid.transform);
+            separator.transform.localPosition = Vector3.zero;
+            separator.transform.localRotation = Quaternion.Euler(0, 0, 0);
+            separator.transform.localScale = Vector3.one;
 
             theScrollRect.verticalNormalizedPosition = 0;
 
@@ -365,14 +365,14 @@ public class TheLeagues : MonoBehaviour {
     {
         Debug.Log("GO GO GO, play the game!");
 
-        var theLeagues = Enum.GetValues(typeof(Leagues));
+        var leagues = Enum.GetValues(typeof(Leagues));
 
         int position = playerTeamInfo.ourTeamProfile.currentPosInLeague + 1;
 
         if (position < 0) { position = 0; }
-        if (position > teamsPerLeague * theLeagues.Length) { position = teamsPerLeague * theLeagues.Length; }
+        if (position > teamsPerLeague * leagues.Length) { position = teamsPerLeague * leagues.Length; }
 
-        int pitchToGiveIfNotCampaign = (int)Maths.GetFloatAsBetween(position, 0, (teamsPerLeague * theLeagues.Length), theLeagues.Length, 0);
+        int pitchToGiveIfNotCampaign = (int)Maths.GetFloatAsBetween(position, 0, (teamsPerLeague * leagues.Length), leagues.Length, 0);
 
         mother.pitchManager.SetPitchValue(pitchToGiveIfNotCampaign);
 
@@ -458,9 +458,9 @@ public class TheLeagues : MonoBehaviour {
 
         float randResult = UnityEngine.Random.value;
 
-        float theDifficulty = 0.01f;
+        float drawChance = 0.01f;
 
-        if (randResult < theDifficulty)
+        if (randResult < drawChance)
         {
             Debug.Log(teamA.ourTeamProfile.TinyTeamName + "v" + teamB.ourTeamProfile.TinyTeamName + ": DRAW");
             teamA.ourTeamProfile.Drawn++;
@@ -470,7 +470,7 @@ public class TheLeagues : MonoBehaviour {
             return;
         }
 
-        if (randResult < 0.5f + theDifficulty)
+        if (randResult < 0.5f + drawChance)
         {
             Debug.Log(teamA.ourTeamProfile.TinyTeamName + "v" + teamB.ourTeamProfile.TinyTeamName + ": " + teamA.ourTeamProfile.TinyTeamName + " WON");
             teamA.ourTeamProfile.Won++;
