@@ -461,12 +461,12 @@ public class TeamManager : MonoBehaviour
                 return;
             }
 
-            float difference = 3f;
+            float minDifference = 3f;
 
-            float d1 = (Vector3.Distance(closest.ourTransform.position, mother.ball.ourTransform.position));
-            float d2 = (Vector3.Distance(currentControlledPlayer.ourTransform.position, mother.ball.ourTransform.position));
+            float closestDist = (Vector3.Distance(closest.ourTransform.position, mother.ball.ourTransform.position));
+            float currentDist = (Vector3.Distance(currentControlledPlayer.ourTransform.position, mother.ball.ourTransform.position));
 
-            if (Mathf.Abs(d1 - d2) > difference)
+            if (Mathf.Abs(closestDist - currentDist) > minDifference)
             {
                 closest.UnderInputControl = true;
                 currentControlledPlayer = closest;
